@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Net.NetworkInformation;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Tasks;
+using Com.IXRONOR.Ads.WindowsPhone7.SDK.AdLog;
+using Com.IXRONOR.Ads.WindowsPhone7.SDK.AdSdkwebView;
+namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
+{
+    //广告详情页
+
+    public partial class WebBrowserPanl : UserControl
+    {
+        Uri baseUri = null;
+        Storyboard story = null;
+        bool flag = false;
+
+        public WebBrowserPanl()
+        {
+            InitializeComponent();
+            forward.Click += new RoutedEventHandler(button2_Click);
+            next.Click += new RoutedEventHandler(button1_Click);
+            go.Click += new RoutedEventHandler(GoButtonClickHandler);
+            reload.Click += new RoutedEventHandler(button3_Click);
+            this.Loaded += new RoutedEventHandler(WebPageLoadHandler);
+            this.Unloaded += new RoutedEventHandler(WebPageUNLoadHandler);
+            webBrowser1.Navigating += new EventHandler<NavigatingEventArgs>(Browser_Navigating);
+            webBrowser1.Navigated += new EventHandler<System.Windows.Navigation.NavigationEventArgs>(Browser_Navigated);
+            webBrowser1.NavigationFailed += new System.Windows.Navigation.NavigationFailedEventHandler(NavigationFailedHandler);
+            webBrowser1.ScriptNotify += new EventHandler<NotifyEventArgs>(webBrowser1_ScriptNotify);
+        }
+
+        public WebBrowserPanl(String uri)
+            :this()
+        {
+            baseUri = new Uri(uri);
+            
+        }
+
+        private void NavigationFailedHandler(object sender, System.Windows.Navigation.NavigationFailedEventArgs e)
+        {
+        
+        }
+
+        private void WebPageUNLoadHandler(object sender, RoutedEventArgs e)
+        {
+         
+        }
+
+        private void WebPageLoadHandler(object sender, RoutedEventArgs e)
+        {
+
+           webBrowser1.Navigate(baseUri);
+         
+        }
+
+
+        private void Browser_Navigating(object sender, NavigatingEventArgs e)
+        {
+            string url = e.Uri.ToString();
+            progressBar1.Visibility = Visibility.Visible;
+        }
+
+        private void Browser_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+             progressBar1.Visibility = Visibility.Collapsed;
+   
+        }
+
+        private void GoButtonClickHandler(object sender, RoutedEventArgs e)
+        {
+            WebBrowserTask webBrowser = new WebBrowserTask();
+            webBrowser.URL = baseUri.ToString();
+            webBrowser.Show();
+        }
+
+        private void button1_Click(object sender, RoutedEventArgs e)
+        {
+          
+            try
+            {
+                webBrowser1.InvokeScript("eval","onload=function() {if(history.length>0){window.external.notify('back')}else{window.external.notify('-1')}}");
+              webBrowser1.InvokeScript("eval", "onload()");
+            }
+            catch (Exception exc)
+            {
+            }
+
+        }
+
+        private void button2_Click(object sender, RoutedEventArgs e)
+        {
+           
+            
+            try
+            {
+
+                webBrowser1.InvokeScript("eval", "onload=function() {var i=1;if(history.length>0){window.external.notify('forward')}else{window.external.notify('1')}}");
+               webBrowser1.InvokeScript("eval", "onload()");
+            }
+            catch (Exception exc)
+            {
+            }
+        }
+
+        private void button3_Click(object sender, RoutedEventArgs e)
+        {
+          
+            try
+            {
+                webBrowser1.InvokeScript("eval", "history.go(0)"); 
+            }
+            catch (Exception exc)
+            {
+               
+            }
+        }
+
+        private void webBrowser1_ScriptNotify(object sender, NotifyEventArgs e)
+        {
+            if (e.Value == "forward")
+            {
+
+                webBrowser1.InvokeScript("eval", "history.go(1)"); 
+            }
+            if (e.Value == "back")
+            {
+
+                webBrowser1.InvokeScript("eval", "history.go(-1)"); 
+            }
+        }
+
+        //菜单收缩动画效果
+
+        private void PackupMenuStory()
+        {
+            try
+            {
+
+                story = new Storyboard();
+                DoubleAnimation do1 = new DoubleAnimation();
+
+
+                menuGrid.Projection = new PlaneProjection();
+                story.Completed += new EventHandler(sb_Completed);
+
+                do1.Duration = TimeSpan.FromSeconds(0.5);
+                do1.To = 0;
+                do1.From = -20;
+
+
+                Storyboard.SetTarget(do1, menuGrid.Projection);
+                Storyboard.SetTargetProperty(do1, new PropertyPath("(PlaneProjection.LocalOffsetY)"));
+                story.Children.Add(do1);
+
+                if (!LayoutRoot.Resources.Contains("2345"))
+                {
+
+                    LayoutRoot.Resources.Add("2345", story);
+                    story.Begin();
+                }
+                else
+                {
+                    LayoutRoot.Resources.Remove("2345");
+                    LayoutRoot.Resources.Add("2345", story);
+                    story.Begin();
+                }
+
+            }
+            catch (Exception e)
+            {
+
+            }
+        }
+
+        private void OpenMenuStory()
+        {
+            try
+            {
+
+                story = new Storyboard();
+                DoubleAnimation do1 = new DoubleAnimation();
+
+                menuGrid.Projection = new PlaneProjection();
+                story.Completed += new EventHandler(sb_Completed);
+                do1.Duration = TimeSpan.FromSeconds(0.5);
+
+                do1.To = -20;
+                do1.From = 0;
+
+
+                Storyboard.SetTarget(do1, menuGrid.Projection);
+                Storyboard.SetTargetProperty(do1, new PropertyPath("(PlaneProjection.LocalOffsetY)"));
+                story.Children.Add(do1);
+                if (LayoutRoot.Resources.Contains("2345"))
+                {
+                    LayoutRoot.Resources.Remove("2345");
+                    LayoutRoot.Resources.Add("2345", story);
+                    story.Begin();
+                }
+                else
+                {
+                    LayoutRoot.Resources.Add("2345", story);
+                    story.Begin();
+                }
+            }
+            catch (Exception e)
+            {
+            }
+        }
+        
+        private void menuGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+           
+            if (!flag)
+            {
+
+                OpenMenuStory();
+                flag = true;
+            }
+            else
+            {
+               
+                
+                story.Stop();
+                story.Children.Clear();
+                story = null;
+               
+                flag = false;
+            }
+
+        }
+
+        private void sb_Completed(object sender, EventArgs e)
+        {
+           
+        }
+
+        private void button1_Click_1(object sender, RoutedEventArgs e)
+        {
+            if (!flag)
+            {
+
+                OpenMenuStory();
+                flag = true;
+            }
+            else
+            {
+               
+                story.Stop();
+                story.Children.Clear();
+                story = null;
+             
+                flag = false;
+            }
+
+        }
+        private void adGridLoaded(object sender, RoutedEventArgs e)
+        {
+           
+        }
+
+        private void GetFocus(object sender, RoutedEventArgs e)
+        {
+           
+            if (!(null == story))
+            {
+                story.Stop();
+                story.Children.Clear();
+                story = null;
+               
+                flag = false;
+
+            }
+        }
+
+
+        private void LostFocus(object sender, RoutedEventArgs e)
+        {
+           
+        }
+
+       
+        ~WebBrowserPanl()
+        {
+            webBrowser1.Navigating -= new EventHandler<NavigatingEventArgs>(Browser_Navigating);
+            webBrowser1.Navigated -= new EventHandler<System.Windows.Navigation.NavigationEventArgs>(Browser_Navigated);
+
+            webBrowser1.NavigationFailed -= new System.Windows.Navigation.NavigationFailedEventHandler(NavigationFailedHandler);
+        }
+
+
+
+    }
+}

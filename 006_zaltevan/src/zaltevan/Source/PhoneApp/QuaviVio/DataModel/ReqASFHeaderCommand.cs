@@ -1,0 +1,27 @@
+using System;
+using System.Linq;
+using System.IO;
+
+namespace QuaviVio
+{
+    public class ReqASFHeaderCommand : MMSCommand
+    {
+        public ReqASFHeaderCommand(UInt32 seq)
+            : base(0x15, seq)
+        {
+            byte[] p = { 0x01, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+            prefix = p;
+
+            MemoryStream ms = new MemoryStream();
+            byte[] noth = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x80, 0x00, 0x00, 0xFF, 0xFF, 0xFF, 0xFF };
+            byte[] guid = { 0x00, 0x20, 0xac, 0x40, 0x02, 0x00, 0x00, 0x00 };
+            ms.Write(noth, 0, noth.Length);
+            ms.Write(new byte[16], 0, 16);
+            ms.Write(guid, 0, guid.Length);
+            data = ms.ToArray();
+            ms.Close();
+            ms.Dispose();
+        }
+
+    }
+}

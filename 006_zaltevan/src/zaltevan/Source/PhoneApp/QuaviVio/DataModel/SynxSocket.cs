@@ -1,0 +1,124 @@
+using System;
+using System.Net.Sockets;
+using System.Threading;
+using System.Net;
+
+namespace QuaviVio
+{
+    public class SyncSocket
+    {
+        static ManualResetEvent done = new ManualResetEvent(false);
+
+        Socket s = null;
+        int timeout = -1;
+
+        public bool EstablishTCPConnection(String host, int port)
+        {
+            try
+            {
+                s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                s.NoDelay = true;
+                s.ReceiveBufferSize = 20 * 1024;
+                s.SendBufferSize = 4 * 1024;
+                SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
+                socketArgs.RemoteEndPoint = new DnsEndPoint(host, port);
+                socketArgs.Completed += delegate(object o, SocketAsyncEventArgs e)
+                {
+                    done.Set();
+                };
+
+                done.Reset();
+                s.ConnectAsync(socketArgs);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+
+            return done.WaitOne(timeout);
+        }
+
+        public void setTimeout(int timeout)
+        {
+            this.timeout = timeout;
+        }
+
+        public int getTimeout()
+        {
+            return this.timeout;
+        }
+
+        public bool Send(byte[] data)
+        {
+            if (s != null)
+            {
+                try
+                {
+                    SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
+                    socketArgs.RemoteEndPoint = s.RemoteEndPoint;
+                    socketArgs.UserToken = null;
+                    socketArgs.Completed += delegate(object o, SocketAsyncEventArgs e)
+                    {
+                        done.Set();
+                    };
+
+                    socketArgs.SetBuffer(data, 0, data.Length);
+                    done.Reset();
+                    s.SendAsync(socketArgs);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+                return done.WaitOne(timeout);
+            }
+            return false;
+        }
+
+        public int Receive(byte[] data)
+        {
+            int size = 0;
+            if (s != null)
+            {
+                try
+                {
+                    SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
+                    socketArgs.RemoteEndPoint = s.RemoteEndPoint;
+                    socketArgs.SetBuffer(data, 0, data.Length);
+                    socketArgs.Completed += delegate(object o, SocketAsyncEventArgs e)
+                    {
+                        if (e.SocketError == SocketError.Success)
+                        {
+                            size = e.BytesTransferred;
+                        }
+                        else
+                        {
+                            size = -1;
+                        }
+                        done.Set();
+                    };
+                    done.Reset();
+                    s.ReceiveAsync(socketArgs);
+                }
+                catch (Exception)
+                {
+                    size = -1;
+                }
+
+                done.WaitOne(timeout);
+            }
+
+            return size;
+        }
+
+        public void Close()
+        {
+            if (s != null)
+            {
+                s.Close();
+            }
+        }
+
+    }
+
+}
