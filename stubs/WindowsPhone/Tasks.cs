@@ -35,4 +35,15 @@ namespace Microsoft.Phone.Tasks
         public MarketplaceContentType ContentType { get; set; } = MarketplaceContentType.Applications;
         public string ContentIdentifier { get; set; }
     }
+
+    public sealed class PhoneCallTask : LauncherBase
+    {
+        public string PhoneNumber { get; set; }
+        public string DisplayName { get; set; }
+    }
+
+    public sealed class WebBrowserTask : LauncherBase
+    {
+        public string URL { get; set; }
+    }
 }

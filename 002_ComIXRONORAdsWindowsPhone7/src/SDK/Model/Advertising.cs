@@ -431,6 +431,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				request = (HttpWebRequest)WebRequest.Create(new Uri("http://ads.example/m?" + requestString));
 				request.Method = "GET";
 				request.AllowAutoRedirect = false;
+				request.AllowReadStreamBuffering = true;
 
 				timeOut = false;
 				/* Set a start-up asynchronous request model, and set the call back function */

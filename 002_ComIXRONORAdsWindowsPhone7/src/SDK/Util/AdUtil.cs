@@ -347,8 +347,8 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
             {
                 for (j = 0; j < fileNameList.Length - i - 1; j++)
                 {
-                    lastAccessTime = store.GetLastAccessTime(dir + "\\" + fileNameList[j]);
-                    next = store.GetLastAccessTime(dir + "\\" + fileNameList[j + 1]);
+                    lastAccessTime = store.GetLastAccessTime(dir + "/" + fileNameList[j]);
+                    next = store.GetLastAccessTime(dir + "/" + fileNameList[j + 1]);
                     if (lastAccessTime > next)
                     {
                         t = fileNameList[j];
@@ -373,7 +373,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
             string[] topDirList = store.GetDirectoryNames();
             foreach (string imageCacheDir in topDirList)
             {
-                string[] fileNameList = store.GetFileNames(imageCacheDir + "\\*");
+                string[] fileNameList = store.GetFileNames(imageCacheDir + "/*");
                 foreach (string fileName in fileNameList)
                 {
                     count++;
@@ -388,7 +388,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
                 string[] fileNameList = null;
                 try
                 {
-                    fileNameList = store2.GetFileNames(dir + "\\*");
+                    fileNameList = store2.GetFileNames(dir + "/*");
                 }
                 catch (Exception)
                 {
@@ -402,7 +402,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
                     {
                         try
                         {
-                            store2.DeleteFile(dir + "\\" + f);
+                            store2.DeleteFile(dir + "/" + f);
                         }
                         catch (Exception)
                         {
