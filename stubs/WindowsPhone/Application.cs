@@ -22,6 +22,7 @@ namespace System.Windows
         public Application()
         {
             Current = this;
+            System.Net.PhoneNetwork.Install();
         }
 
         public static void LoadComponent(object component, Uri resourceLocator)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Net.Http;
 using System.Windows;
+using System.Net;
 using System.Windows.Navigation;
 
 namespace Microsoft.Phone.Controls
@@ -20,7 +21,7 @@ namespace Microsoft.Phone.Controls
 
     public class WebBrowser : System.Windows.Controls.Control
     {
-        private static readonly HttpClient client = new HttpClient();
+        private static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = new PhoneNetwork() });
         public bool IsScriptEnabled { get; set; }
         public Uri Source { get; private set; }
         /// <summary>The scripts run in the page, in order.</summary>

@@ -758,6 +758,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				}
 				state.request = request;
 				request.Method = "GET";
+				request.AllowReadStreamBuffering = true;
 
 				request.BeginGetResponse(new AsyncCallback(handleImageResponse), state);
 			} catch (WebException) {

@@ -1,0 +1,12 @@
+using Microsoft.Phone.Controls;
+
+namespace AdExample
+{
+    public partial class OtherPage : PhoneApplicationPage
+    {
+        public OtherPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
