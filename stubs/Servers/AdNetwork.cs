@@ -97,7 +97,7 @@ namespace Servers
             }
         }
 
-        // The next ad of the publisher for this phone (its cookie), no video unless on WiFi (n=2); the empty ad to an unknown publisher.
+        // The publisher's next ad for this phone (its cookie); the empty ad to an unknown publisher.
         static void AnswerAd(HttpListenerContext ctx, NameValueCollection q)
         {
             Requests.Enqueue(q);
@@ -108,7 +108,7 @@ namespace Servers
                 ctx.Response.Headers.Add("Set-Cookie", "sn=" + cookie + "; path=/");
             }
             string[] ids;
-            Ad[] ads = Publishers.TryGetValue(q["pi"] ?? "", out ids) ? ids.Select(id => Ads.First(a => a.Id == id)).Where(a => a.Type != "video" || q["n"] == "2").ToArray() : new Ad[0];
+            Ad[] ads = Publishers.TryGetValue(q["pi"] ?? "", out ids) ? ids.Select(id => Ads.First(a => a.Id == id)).ToArray() : new Ad[0];
             var json = new Dictionary<string, string> { ["ad"] = "0", ["x"] = "0000000000" };
             if (ads.Length > 0)
             {

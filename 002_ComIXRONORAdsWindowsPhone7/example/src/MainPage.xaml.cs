@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
@@ -11,6 +12,8 @@ namespace AdExample
     {
         // Base64 of "1001|adexample|1|1": publisher|app|c|ct, a publisher that ads.example knows.
         public const string AdKey = "MTAwMXxhZGV4YW1wbGV8MXwx";
+        // The ad's events in order; the last one is shown.
+        public readonly List<string> Events = new List<string>();
 
         public MainPage()
         {
@@ -45,7 +48,7 @@ namespace AdExample
         // The events may come on the ad's worker thread.
         private void Show(string text)
         {
-            Dispatcher.BeginInvoke(() => EventText.Text = text);
+            Dispatcher.BeginInvoke(() => { Events.Add(text); EventText.Text = text; });
         }
 
         private void OtherPageButton_Click(object sender, RoutedEventArgs e)

@@ -514,6 +514,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			try {
 				request = (HttpWebRequest)asyncResult.AsyncState;
 				if (request.HaveResponse == false) {
+					jsonHandlerCompleteEvent.Set();
 					return;
 				}
 				/* End this request asynchronous */

@@ -81,6 +81,8 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.View
                 return;
             }
             adController.StartLoadAd();
+            //无广告时由轮播定时器隐藏控件
+            adController.StartShowAdTimer();
         }
     }
 }

@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using AdExample;
+using Com.IXRONOR.Ads.WindowsPhone7.SDK.View;
+using Microsoft.Phone;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Tasks;
+using Servers;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Ads.Tests
+{
+    public class AdControlTests : IDisposable
+    {
+        const string TextAd = "一键打开WiFi、蜂窝数据、蓝牙和飞行模式的设置页面，常用开关固定到开始屏幕";
+
+        public AdControlTests()
+        {
+            ServerHost.Start();
+            Clean();
+        }
+
+        public void Dispose()
+        {
+            Interval(30);
+            foreach (string key in new[] { "network", "wifi" })
+                if (PhoneHost.GetSetting(key, "on") != "on") PhoneHost.SetSetting(key, "on");
+            Clean();
+        }
+
+        [Fact]
+        public void TextAdIsRequestedWithKeyAndDeviceAndShownWithTitleIconAndSlidingLines()
+        {
+            Open("1102", "102");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received") && Texts().Contains("快捷方式+")));
+            Assert.Contains(Images(), i => i.Width == 60 && ((BitmapSource)i.Source).PixelWidth == 60);
+            Assert.Contains(Images(), i => Logo(i));
+            var lines = Descendants(Ad()).OfType<Grid>().Where(g => g.Height == 40).SelectMany(g => g.Children.OfType<TextBlock>()).Select(t => t.Text).ToList();
+            Assert.Equal(TextAd, string.Concat(lines));
+            Assert.True(PhoneHost.PumpUntil(() => Asked("1102").Count >= 2));
+            var first = Asked("1102")[0];
+            Assert.Equal(new[] { "adexample", "1", "1", "NOKIA", "Lumia 800", "2", "800|480", "" }, new[] { first["ai"], first["c"], first["ct"], first["mb"], first["mo"], first["n"], first["ss"], first["sn"] });
+            Assert.Matches("^[0-9]{60}$", first["im"]);
+            Assert.Matches("^[0-9a-f]{32}$", Asked("1102")[1]["sn"]);
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
+        public void NextAdReplacesTheBannerAfterTheIntervalOnlyWhileThePageIsShown()
+        {
+            Interval(1.5);
+            Open("2101", "101", "102");
+            Assert.True(PhoneHost.PumpUntil(() => Images().Any(i => i.Width == 480 && i.Stretch == Stretch.Fill && i.Source != null) && Images().Any(Logo)));
+            Assert.True(PhoneHost.PumpUntil(() => Texts().Contains("快捷方式+") && Ad().Children.Count == 1, 8));
+            PhoneHost.Tap("OtherPageButton");
+            int asked = Asked("2101").Count;
+            PhoneHost.Pump(4);
+            Assert.Equal(asked, Asked("2101").Count);
+            PhoneHost.Back();
+            Assert.True(PhoneHost.PumpUntil(() => Asked("2101").Count > asked, 6));
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
+        public void ClicksOpenTheBrowserAtTheTrackerOrLeaveForMarketplaceAndDialerWithAReport()
+        {
+            Open("3101", "101");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received")));
+            PhoneHost.Tap("Ad");
+            Assert.True(Saw("present screen"));
+            Assert.True(PhoneHost.PumpUntil(() => Browser() != null && Browser().Source != null));
+            Assert.StartsWith("http://ads.example/c?", Browser().Source.ToString());
+            var click = Assert.Single(AdNetwork.Clicks, c => c["ad"] == "101" && c["pi"] == "3101");
+            Assert.Equal(new[] { "", "adexample", "http://ads.example/p/101", null, null }, new[] { click["rf"], click["a"], click["u"], click["nf"], click["d"] });
+            PhoneHost.Back();
+            Assert.True(Saw("dismiss screen"));
+            Assert.Empty(PhoneHost.Popups);
+
+            Open("3102", "102");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received")));
+            PhoneHost.Tap("Ad");
+            Assert.True(Saw("leave application"));
+            var market = Assert.IsType<MarketplaceDetailTask>(PhoneHost.Launched.Last());
+            Assert.Equal("3dd033f6-b8c5-4fd2-b1f0-69ed78841bc7", market.ContentIdentifier);
+            Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Clicks.Any(c => c["pi"] == "3102" && c["ad"] == "102" && c["nf"] == "1")));
+            PhoneHost.Back();
+
+            Open("3103", "103");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("present screen") && PhoneHost.Popups.Count == 1));
+            PhoneHost.Tap("Ad");
+            Assert.Equal("4008001234", Assert.IsType<PhoneCallTask>(PhoneHost.Launched.Last()).PhoneNumber);
+            Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Clicks.Any(c => c["pi"] == "3103" && c["nf"] == "1")), string.Join("\n", AdNetwork.Clicks.Select(c => c.ToString())));
+            PhoneHost.Back();
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
+        public void UnknownPublisherNoNetworkAndMalformedKeyFailWithTheirCodes()
+        {
+            Interval(1);
+            Open("4999");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("failed EmptyAdvertisingError") && Ad().Visibility == Visibility.Collapsed));
+            Assert.Empty(Ad().Children);
+
+            PhoneHost.Start(typeof(App), "/MainPage.xaml?key=" + Convert.ToBase64String(Encoding.ASCII.GetBytes("4001|adexample|1")));
+            Assert.True(Saw("failed InternalError"));
+            PhoneHost.Pump(1);
+            Assert.Empty(Asked("4001"));
+
+            PhoneHost.SetSetting("network", "off");
+            Open("4101", "101");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("failed NetError")), string.Join("\n", AdNetwork.Requests.Select(c => c.ToString())));
+            Assert.Empty(Ad().Children);
+        }
+
+        [Fact]
+        public void RepeatedAdWithCacheFlagTakesItsPictureFromIsolatedStorage()
+        {
+            AdNetwork.Ads.Add(new AdNetwork.Ad { Id = "501", Type = "img", Picture = "banner501.png", Action = "browser", Target = "http://ads.example/p/501" });
+            Interval(1.5);
+            Open("5501", "501");
+            Assert.True(PhoneHost.PumpUntil(() => Asked("5501").Count >= 3, 8));
+            Assert.Single(AdNetwork.Fetched, f => f == "banner501.png");
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                Assert.Contains(store.GetDirectoryNames("allyesfolder*"), d => store.FileExists(d + "/501imbanner501.png"));
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
+        public void VideoAdOnWifiPlaysInAPopupClosedWhenThePageIsLeft()
+        {
+            Open("6103", "103");
+            Assert.True(PhoneHost.PumpUntil(() => PhoneHost.Popups.Count == 1 && PhoneHost.Find("mediaElement") != null));
+            Assert.Equal(MediaElementState.Playing, ((MediaElement)PhoneHost.Find("mediaElement")).CurrentState);
+            Assert.Contains("video103.mp4", AdNetwork.Fetched);
+            Assert.Contains("poster103.png", AdNetwork.Fetched);
+            PhoneHost.Tap("OtherPageButton");
+            Assert.Empty(PhoneHost.Popups);
+
+            PhoneHost.SetSetting("wifi", "off");
+            Open("6203", "103");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("failed NetError")));
+            Assert.Empty(PhoneHost.Popups);
+        }
+
+        static void Open(string publisher, params string[] ads)
+        {
+            if (ads.Length > 0) AdNetwork.Publishers[publisher] = ads;
+            PhoneHost.Start(typeof(App), "/MainPage.xaml?key=" + Convert.ToBase64String(Encoding.ASCII.GetBytes(publisher + "|adexample|1|1")));
+        }
+
+        // The rotation interval the next AdControl takes (AdConstants.showTimeSpan, 30 s on the phone).
+        static void Interval(double seconds)
+        {
+            typeof(AdControl).Assembly.GetType("Com.IXRONOR.Ads.WindowsPhone7.SDK.Model.AdConstants").GetField("showTimeSpan").SetValue(null, TimeSpan.FromSeconds(seconds));
+        }
+
+        static void Clean()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (string f in store.GetFileNames("*cookier.txt")) store.DeleteFile(f);
+                foreach (string d in store.GetDirectoryNames("allyesfolder*"))
+                {
+                    foreach (string f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
+                    store.DeleteDirectory(d);
+                }
+            }
+        }
+
+        static List<System.Collections.Specialized.NameValueCollection> Asked(string publisher)
+        {
+            return AdNetwork.Requests.Where(q => q["pi"] == publisher).ToList();
+        }
+
+        static bool Saw(string adEvent)
+        {
+            return ((MainPage)PhoneHost.Page).Events.Contains(adEvent);
+        }
+
+        static AdControl Ad()
+        {
+            return (AdControl)PhoneHost.Find("Ad");
+        }
+
+        static WebBrowser Browser()
+        {
+            return (WebBrowser)PhoneHost.Find("webBrowser1");
+        }
+
+        static bool Logo(Image i)
+        {
+            return i.Source is BitmapImage && ((BitmapImage)i.Source).UriSource != null && ((BitmapImage)i.Source).UriSource.OriginalString.EndsWith("SDK/Image/IXRONOR.png");
+        }
+
+        static IEnumerable<UIElement> Descendants(UIElement e)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(e); i++)
+            {
+                var c = (UIElement)VisualTreeHelper.GetChild(e, i);
+                yield return c;
+                foreach (UIElement d in Descendants(c)) yield return d;
+            }
+        }
+
+        static List<Image> Images()
+        {
+            return Descendants(Ad()).OfType<Image>().ToList();
+        }
+
+        static List<string> Texts()
+        {
+            return Descendants(Ad()).OfType<TextBlock>().Select(t => t.Text).ToList();
+        }
+    }
+}
