@@ -174,6 +174,7 @@ namespace Microsoft.Phone
         public static bool RunAgent(Assembly app, double seconds = 5)
         {
             AppName = app.GetName().Name;
+            Ended = false;
             XElement agent = Manifest(app).Descendants("BackgroundServiceAgent").First();
             Type type = Assembly.Load((string)agent.Attribute("Source")).GetType((string)agent.Attribute("Type"), true);
             if (Application.Current == null) new Application();
@@ -287,6 +288,7 @@ namespace Microsoft.Phone
         /// <summary>Finds a shown element by name; "Control/Inner" reaches inside a user control.</summary>
         public static UIElement Find(string path)
         {
+            if (IsExternal || Ended) return null;
             IEnumerable<UIElement> roots = new UIElement[] { Page }.Concat(popups).Where(r => r != null).ToList();
             UIElement found = null;
             foreach (string name in path.Split('/'))

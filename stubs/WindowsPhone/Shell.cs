@@ -82,11 +82,11 @@ namespace Microsoft.Phone.Shell
         [JsonProperty]
         public Uri NavigationUri { get; internal set; }
         [JsonProperty]
-        internal string Title;
+        public string Title { get; internal set; }
         [JsonProperty]
-        internal string BackgroundImage;
+        public string BackgroundImage { get; internal set; }
         [JsonProperty]
-        internal int? Count;
+        public int? Count { get; internal set; }
 
         public static IEnumerable<ShellTile> ActiveTiles
         {
