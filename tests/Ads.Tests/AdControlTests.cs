@@ -19,22 +19,44 @@ using Xunit;
 
 namespace Ads.Tests
 {
-    public class AdControlTests : IDisposable
+    // The SDK's cookie and cache files (one set per AdControl made in this process), removed before and after the tests.
+    public class AdFiles : IDisposable
+    {
+        public AdFiles()
+        {
+            Dispose();
+        }
+
+        public void Dispose()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (string f in store.GetFileNames("*cookier.txt")) store.DeleteFile(f);
+                foreach (string d in store.GetDirectoryNames("allyesfolder*"))
+                {
+                    foreach (string f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
+                    store.DeleteDirectory(d);
+                }
+            }
+        }
+    }
+
+    public class AdControlTests : IDisposable, IClassFixture<AdFiles>
     {
         const string TextAd = "一键打开WiFi、蜂窝数据、蓝牙和飞行模式的设置页面，常用开关固定到开始屏幕";
 
         public AdControlTests()
         {
             ServerHost.Start();
-            Clean();
+            Dispose();
         }
 
+        // A phone with its network and WiFi on, and the rotation interval of the phone.
         public void Dispose()
         {
             Interval(30);
             foreach (string key in new[] { "network", "wifi" })
                 if (PhoneHost.GetSetting(key, "on") != "on") PhoneHost.SetSetting(key, "on");
-            Clean();
         }
 
         [Fact]
@@ -162,19 +184,6 @@ namespace Ads.Tests
         static void Interval(double seconds)
         {
             typeof(AdControl).Assembly.GetType("Com.IXRONOR.Ads.WindowsPhone7.SDK.Model.AdConstants").GetField("showTimeSpan").SetValue(null, TimeSpan.FromSeconds(seconds));
-        }
-
-        static void Clean()
-        {
-            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-            {
-                foreach (string f in store.GetFileNames("*cookier.txt")) store.DeleteFile(f);
-                foreach (string d in store.GetDirectoryNames("allyesfolder*"))
-                {
-                    foreach (string f in store.GetFileNames(d + "/*")) store.DeleteFile(d + "/" + f);
-                    store.DeleteDirectory(d);
-                }
-            }
         }
 
         static List<System.Collections.Specialized.NameValueCollection> Asked(string publisher)
