@@ -60,7 +60,7 @@ namespace Ads.Tests
         }
 
         [Fact]
-        public void TextAdIsRequestedWithKeyAndDeviceAndShownWithTitleIconAndSlidingLines()
+        public void TextAdIsRequestedWithKeyAndDeviceFieldsAndShownWithTitleIconAndTwoDescriptionLines()
         {
             Open("1102", "102");
             Assert.True(PhoneHost.PumpUntil(() => Saw("received") && Texts().Contains("快捷方式+")));
@@ -120,7 +120,7 @@ namespace Ads.Tests
             Assert.True(PhoneHost.PumpUntil(() => Saw("present screen") && PhoneHost.Popups.Count == 1));
             PhoneHost.Tap("Ad");
             Assert.Equal("4008001234", Assert.IsType<PhoneCallTask>(PhoneHost.Launched.Last()).PhoneNumber);
-            Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Clicks.Any(c => c["pi"] == "3103" && c["nf"] == "1")), string.Join("\n", AdNetwork.Clicks.Select(c => c.ToString())));
+            Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Clicks.Any(c => c["pi"] == "3103" && c["nf"] == "1")));
             PhoneHost.Back();
             PhoneHost.Tap("OtherPageButton");
         }
@@ -137,10 +137,12 @@ namespace Ads.Tests
             Assert.True(Saw("failed InternalError"));
             PhoneHost.Pump(1);
             Assert.Empty(Asked("4001"));
+            PhoneHost.Start(typeof(App), "/MainPage.xaml?key=YOUR_IXRONOR_AD_ID");
+            Assert.True(Saw("failed InternalError"));
 
             PhoneHost.SetSetting("network", "off");
             Open("4101", "101");
-            Assert.True(PhoneHost.PumpUntil(() => Saw("failed NetError")), string.Join("\n", AdNetwork.Requests.Select(c => c.ToString())));
+            Assert.True(PhoneHost.PumpUntil(() => Saw("failed NetError")));
             Assert.Empty(Ad().Children);
         }
 
