@@ -160,6 +160,24 @@ namespace Ads.Tests
         }
 
         [Fact]
+        public void AboveTwentyCachedFilesTheAdsOwnCacheIsPrunedSoAnAdComingBackIsFetchedAgain()
+        {
+            AdNetwork.Ads.Add(new AdNetwork.Ad { Id = "511", Type = "img", Picture = "banner511.png", Action = "browser", Target = "http://ads.example/p/511" });
+            AdNetwork.Ads.Add(new AdNetwork.Ad { Id = "512", Type = "img", Picture = "banner512.png", Action = "browser", Target = "http://ads.example/p/512" });
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                store.CreateDirectory("allyesfolder0");
+                for (int i = 0; i < 21; i++) store.CreateFile("allyesfolder0/" + i + "im.png").Dispose();
+            }
+            Interval(1.5);
+            Open("5511", "511", "512");
+            Assert.True(PhoneHost.PumpUntil(() => Asked("5511").Count >= 3, 8));
+            Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Fetched.Count(f => f == "banner511.png") == 2));
+            PhoneHost.Tap("OtherPageButton");
+            new AdFiles().Dispose();
+        }
+
+        [Fact]
         public void VideoAdOnWifiPlaysInAPopupClosedWhenThePageIsLeft()
         {
             Open("6103", "103");
@@ -174,6 +192,9 @@ namespace Ads.Tests
             Open("6203", "103");
             Assert.True(PhoneHost.PumpUntil(() => Saw("failed NetError")));
             Assert.Empty(PhoneHost.Popups);
+            // From now on its retries get the empty ad, so its video does not pop up over the next tests.
+            string[] gone;
+            AdNetwork.Publishers.TryRemove("6203", out gone);
         }
 
         static void Open(string publisher, params string[] ads)
