@@ -13,6 +13,7 @@ namespace Servers
         static readonly Dictionary<string, Action<HttpListenerContext>> Hosts = new Dictionary<string, Action<HttpListenerContext>>(StringComparer.OrdinalIgnoreCase)
         {
             { "appservice.example", AppService.Handle },
+            { "myip.example", MyIp.Handle },
         };
 
         // One line per server of its own (e.g. TCP): new Action[] { Start, Stop }.
