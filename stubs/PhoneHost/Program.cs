@@ -63,7 +63,7 @@ namespace Host
                 {
                     switch (w[0])
                     {
-                        case "tap": PhoneHost.Tap(w[1]); break;
+                        case "tap": PhoneHost.Tap(w.Length > 2 ? w[1] + " " + w[2] : w[1]); break;
                         case "select": PhoneHost.Select(w[1], double.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture)); break;
                         case "back": PhoneHost.Back(); break;
                         case "set": PhoneHost.SetSetting(w[1], w.Length > 2 ? w[2] : ""); break;

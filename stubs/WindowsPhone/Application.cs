@@ -22,6 +22,7 @@ namespace System.Windows
         public Application()
         {
             Current = this;
+            foreach (KeyValuePair<object, object> t in XamlLoader.Theme) Resources[t.Key] = t.Value;
         }
 
         public static void LoadComponent(object component, Uri resourceLocator)

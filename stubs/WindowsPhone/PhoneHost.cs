@@ -284,14 +284,17 @@ namespace Microsoft.Phone
             });
         }
 
-        /// <summary>Finds a shown element by name; "Control/Inner" reaches inside a user control.</summary>
+        /// <summary>Finds a shown element by name; "Control/Inner" reaches inside a user control, "List/N" is a list's item N.</summary>
         public static UIElement Find(string path)
         {
             IEnumerable<UIElement> roots = new UIElement[] { Page }.Concat(popups).Where(r => r != null).ToList();
             UIElement found = null;
             foreach (string name in path.Split('/'))
             {
-                found = roots.SelectMany(Descendants).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
+                int n;
+                var items = found as ItemsControl;
+                if (items != null && int.TryParse(name, out n)) found = n < items.Realised.Count ? items.Realised[n] : null;
+                else found = roots.SelectMany(Descendants).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
                 if (found == null) return null;
                 roots = new[] { found };
             }
@@ -434,7 +437,7 @@ namespace Microsoft.Phone
             if (e is TextBox) s.Append(" \"" + ((TextBox)e).Text + "\"");
             if (e is Image && ((Image)e).Source != null) s.Append(" " + ((Image)e).Source);
             var cc = e as ContentControl;
-            if (cc != null && cc.Content != null && !(cc.Content is UIElement)) s.Append(" \"" + cc.Content + "\"");
+            if (cc != null && cc.Content != null && !(cc.Content is UIElement) && cc.ContentTemplate == null) s.Append(" \"" + cc.Content + "\"");
             if (e is ToggleButton) s.Append(((ToggleButton)e).IsChecked == true ? " checked" : " unchecked");
             if (e is RangeBase && !(e is ProgressBar)) s.Append(" value " + ((RangeBase)e).Value);
             if (e is ProgressBar) s.Append(((ProgressBar)e).IsIndeterminate ? " busy" : " " + ((ProgressBar)e).Value);

@@ -127,7 +127,7 @@ namespace Microsoft.Xna.Framework
             if (key != "touch") return;
             List<Vector2> points = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(','))
                 .Where(p => p.Length == 2).Select(p => new Vector2(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture))).ToList();
-            for (int id = 1; id <= Math.Max(points.Count, touching.Count); id++)
+            for (int id = 1, last = Math.Max(points.Count, touching.Count); id <= last; id++)
             {
                 bool down = id <= points.Count, was = touching.Contains(id);
                 if (down) addTouch.Invoke(null, new object[] { id, was ? TouchLocationState.Moved : TouchLocationState.Pressed, points[id - 1] });

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 namespace MyPhone.Common
 {
-    public class Helper
+    public static class Helper
     {
         public static string ConvertStatus(bool status)
         {
@@ -52,7 +52,7 @@ namespace MyPhone.Common
            return returnStr;  
         }  
 
-        public static T GetVisualChild<T>(DependencyObject parent, string name) where T : FrameworkElement
+        public static T GetVisualChild<T>(this DependencyObject parent, string name) where T : FrameworkElement
         {
             T child = default(T);
 
