@@ -93,6 +93,7 @@ namespace System.Device.Location
                 PhoneHost.SettingChanged += SettingChanged;
                 SetStatus(GeoPositionStatus.Initializing);
                 Report(PhoneHost.GetSetting("gps", ""));
+                if (Status == GeoPositionStatus.Disabled) Stop();
             }
             return Status != GeoPositionStatus.Disabled;
         }
