@@ -54,10 +54,9 @@ namespace System.Device.Location
         }
     }
 
-    public class GeoCoordinateWatcher : IDisposable
+    public class GeoCoordinateWatcher
     {
         private bool started;
-        public GeoPositionAccuracy DesiredAccuracy { get; private set; }
         public double MovementThreshold { get; set; }
         public GeoPositionStatus Status { get; private set; } = GeoPositionStatus.Disabled;
         public GeoPosition<GeoCoordinate> Position { get; private set; } = new GeoPosition<GeoCoordinate>(DateTimeOffset.MinValue, GeoCoordinate.Unknown);
@@ -70,18 +69,12 @@ namespace System.Device.Location
 
         public GeoCoordinateWatcher(GeoPositionAccuracy desiredAccuracy)
         {
-            DesiredAccuracy = desiredAccuracy;
         }
 
         /// <summary>Denied while the phone's location service is off (`set gps off`).</summary>
         public GeoPositionPermission Permission
         {
             get { return PhoneHost.GetSetting("gps", "") == "off" ? GeoPositionPermission.Denied : GeoPositionPermission.Granted; }
-        }
-
-        public void Start()
-        {
-            TryStart(false, TimeSpan.Zero);
         }
 
         /// <summary>Starts the service: Initializing, then Ready with the set position, NoData without one, Disabled when off.</summary>
@@ -103,11 +96,6 @@ namespace System.Device.Location
             started = false;
             PhoneHost.SettingChanged -= SettingChanged;
             Status = GeoPositionStatus.Disabled;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         private void SettingChanged(string key, string value)

@@ -31,13 +31,12 @@ namespace Microsoft.Devices.Sensors
     }
 
     /// <summary>Started, a sensor reports its reading (from a thread of its own) soon after Start and whenever the host sets a new one.</summary>
-    public abstract class SensorBase<T> : IDisposable where T : ISensorReading
+    public abstract class SensorBase<T> where T : ISensorReading
     {
         private readonly string key;
         private readonly Vector3 rest;
         private bool started;
         public event EventHandler<SensorReadingEventArgs<T>> CurrentValueChanged;
-        public T CurrentValue { get; private set; }
 
         internal SensorBase(string key, Vector3 rest)
         {
@@ -55,31 +54,19 @@ namespace Microsoft.Devices.Sensors
             Task.Delay(20).ContinueWith(t => Report(value));
         }
 
-        public void Stop()
-        {
-            started = false;
-            PhoneHost.SettingChanged -= SettingChanged;
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
-
         internal abstract T Reading(Vector3 value);
 
         private void SettingChanged(string k, string value)
         {
-            if (k == key && started) Task.Run(() => Report(value));
+            if (k == key) Task.Run(() => Report(value));
         }
 
         private void Report(string value)
         {
-            if (!started || value == "off") return;
+            if (value == "off") return;
             float[] v = value.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-            CurrentValue = Reading(v.Length == 3 ? new Vector3(v[0], v[1], v[2]) : rest);
             EventHandler<SensorReadingEventArgs<T>> h = CurrentValueChanged;
-            if (h != null) h(this, new SensorReadingEventArgs<T> { SensorReading = CurrentValue });
+            if (h != null) h(this, new SensorReadingEventArgs<T> { SensorReading = Reading(v.Length == 3 ? new Vector3(v[0], v[1], v[2]) : rest) });
         }
     }
 

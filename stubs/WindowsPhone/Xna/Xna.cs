@@ -27,7 +27,7 @@ namespace Microsoft.Xna.Framework
     }
 
     /// <summary>Raises FrameAction, Update and Draw on the UI thread every UpdateInterval.</summary>
-    public sealed class GameTimer : IDisposable
+    public sealed class GameTimer
     {
         private readonly DispatcherTimer timer = new DispatcherTimer();
         private readonly Stopwatch clock = new Stopwatch();
@@ -59,11 +59,6 @@ namespace Microsoft.Xna.Framework
             clock.Stop();
         }
 
-        public void Dispose()
-        {
-            Stop();
-        }
-
         private void Tick(object sender, EventArgs e)
         {
             var args = new GameTimerEventArgs(clock.Elapsed);
@@ -75,7 +70,7 @@ namespace Microsoft.Xna.Framework
     }
 
     /// <summary>The phone's graphics device (from a hidden MonoGame Game, which also gives TouchPanel its window), opened when the app starts.</summary>
-    public class SharedGraphicsDeviceManager : IGraphicsDeviceService, IApplicationService, IDisposable
+    public class SharedGraphicsDeviceManager : IGraphicsDeviceService, IApplicationService
     {
         private static Game game;
         private static readonly MethodInfo addTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
@@ -105,10 +100,6 @@ namespace Microsoft.Xna.Framework
         }
 
         public void StopService()
-        {
-        }
-
-        public void Dispose()
         {
         }
 
