@@ -14,11 +14,13 @@ namespace Servers
         {
             { "appservice.example", AppService.Handle },
             { "ads.example", AdNetwork.Handle },
+            { "radio.weibo.com", NjRadio.HandleProgram },
         };
 
         // One line per server of its own (e.g. TCP): new Action[] { Start, Stop }.
         static readonly List<Action[]> Others = new List<Action[]>
         {
+            new Action[] { NjRadio.Start, NjRadio.Stop },
         };
 
         static readonly object Gate = new object();

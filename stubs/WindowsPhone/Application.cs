@@ -18,6 +18,7 @@ namespace System.Windows
         public IList ApplicationLifetimeObjects { get; } = new List<object>();
         public SilverlightHost Host { get; } = new SilverlightHost();
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+        internal static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Stream, string> ResourceNames = new System.Runtime.CompilerServices.ConditionalWeakTable<Stream, string>();
 
         public Application()
         {
@@ -47,6 +48,7 @@ namespace System.Windows
             {
                 if (a.IsDynamic) continue;
                 Stream s = a.GetManifestResourceStream(path);
+                if (s != null) ResourceNames.AddOrUpdate(s, path);
                 if (s != null) return new StreamResourceInfo(s, path.EndsWith(".png") ? "image/png" : path.EndsWith(".jpg") ? "image/jpeg" : "");
             }
             return null;

@@ -172,12 +172,14 @@ namespace System.Windows.Media.Imaging
     public class BitmapSource : ImageSource
     {
         internal byte[] Bytes;
+        internal string Name;
         public int PixelWidth { get; protected set; }
         public int PixelHeight { get; protected set; }
 
         public void SetSource(Stream streamSource)
         {
             var ms = new MemoryStream();
+            Application.ResourceNames.TryGetValue(streamSource, out Name);
             streamSource.CopyTo(ms);
             Bytes = ms.ToArray();
             ReadSize();
@@ -225,7 +227,7 @@ namespace System.Windows.Media.Imaging
 
         public override string ToString()
         {
-            return UriSource != null ? UriSource.OriginalString : "(stream " + (Bytes == null ? 0 : Bytes.Length) + " bytes)";
+            return UriSource != null ? UriSource.OriginalString : Name ?? "(stream " + (Bytes == null ? 0 : Bytes.Length) + " bytes)";
         }
     }
 }

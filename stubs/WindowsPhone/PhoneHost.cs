@@ -441,7 +441,7 @@ namespace Microsoft.Phone
             if (e is Selector) s.Append(" selected " + ((Selector)e).SelectedIndex + " of " + ((Selector)e).Realised.Count);
             if (e is PivotItem) s.Append(" \"" + ((PivotItem)e).Header + "\"");
             if (e is WebBrowser && ((WebBrowser)e).Source != null) s.Append(" " + ((WebBrowser)e).Source);
-            if (e is MediaElement) s.Append(" " + ((MediaElement)e).CurrentState);
+            if (e is MediaElement) s.Append(" " + e);
             return s.ToString();
         }
     }

@@ -28,7 +28,7 @@ namespace QuaviVio
                 };
 
                 done.Reset();
-                s.ConnectAsync(socketArgs);
+                if (!s.ConnectAsync(socketArgs)) done.Set();
             }
             catch (Exception)
             {
@@ -64,7 +64,7 @@ namespace QuaviVio
 
                     socketArgs.SetBuffer(data, 0, data.Length);
                     done.Reset();
-                    s.SendAsync(socketArgs);
+                    if (!s.SendAsync(socketArgs)) done.Set();
                 }
                 catch (Exception)
                 {
@@ -98,7 +98,7 @@ namespace QuaviVio
                         done.Set();
                     };
                     done.Reset();
-                    s.ReceiveAsync(socketArgs);
+                    if (!s.ReceiveAsync(socketArgs)) { size = socketArgs.SocketError == SocketError.Success ? socketArgs.BytesTransferred : -1; done.Set(); }
                 }
                 catch (Exception)
                 {
