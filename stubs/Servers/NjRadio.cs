@@ -34,15 +34,15 @@ namespace Servers
         static readonly Stopwatch Clock = Stopwatch.StartNew();
         static TcpListener listener;
 
-        // The day's schedule of a rid: 12 two-hour programmes, the last ending 23:59 (null for an unknown rid).
+        // The day's schedule of a rid: programmes of 1, 2 or 3 hours by station, named by the hour they start, the last ending 23:59 (null for an unknown rid).
         public static List<string[]> Schedule(string rid)
         {
-            int n = Stations.Values.ToList().IndexOf(rid);
+            int n = Stations.Values.ToList().IndexOf(rid), hours = 1 + n % 3;
             if (n < 0)
             {
                 return null;
             }
-            return Enumerable.Range(0, 12).Select(i => new[] { (2 * i).ToString("00") + ":00", i == 11 ? "23:59" : (2 * i + 2).ToString("00") + ":00", Shows[(i + n) % 12] }).ToList();
+            return Enumerable.Range(0, 24 / hours).Select(i => new[] { (hours * i).ToString("00") + ":00", hours * (i + 1) == 24 ? "23:59" : (hours * (i + 1)).ToString("00") + ":00", Shows[hours * i / 2] }).ToList();
         }
 
         // POST /ajax_getprogram.php?rnd=N with body rid=741.
