@@ -1,8 +1,8 @@
 // Stand-in for Silverlight's MediaElement and MediaStreamSource (no sound or picture): runs a source as the phone does and counts what it plays.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Windows.Media;
 
 namespace System.Windows.Media
@@ -61,9 +61,9 @@ namespace System.Windows.Media
         internal void Open() { OpenMediaAsync(); }
         internal void Close() { CloseMedia(); }
 
-        internal void Next(MediaStreamType type)
+        internal void Next(MediaStreamType type, TimeSpan after)
         {
-            ThreadPool.QueueUserWorkItem(_ => GetSampleAsync(type));
+            System.Threading.Tasks.Task.Delay(after > TimeSpan.Zero ? after : TimeSpan.Zero).ContinueWith(_ => GetSampleAsync(type));
         }
 
         protected void ReportOpenMediaCompleted(IDictionary<MediaSourceAttributesKeys, string> mediaStreamAttributes, IEnumerable<MediaStreamDescription> availableMediaStreams)
@@ -106,6 +106,7 @@ namespace System.Windows.Controls
     {
         private MediaStreamSource source;
         private Uri uri;
+        private Stopwatch clock;
         public MediaElementState CurrentState { get; private set; }
         public double Volume { get; set; } = 0.5;
         public bool AutoPlay { get; set; } = true;
@@ -164,7 +165,7 @@ namespace System.Windows.Controls
             {
                 if (s != source) return;
                 SetState(MediaElementState.Playing);
-                foreach (MediaStreamDescription d in streams) s.Next(d.Type);
+                foreach (MediaStreamDescription d in streams) s.Next(d.Type, TimeSpan.Zero);
             });
         }
 
@@ -175,14 +176,17 @@ namespace System.Windows.Controls
                 Dispatcher.BeginInvoke(() => { if (s == source) Detach(MediaElementState.Closed); });
                 return;
             }
+            TimeSpan ahead;
             lock (this)
             {
                 if (s != source) return;
-                SamplesPlayed++;
+                if (SamplesPlayed++ == 0) clock = Stopwatch.StartNew();
                 BytesPlayed += sample.Count;
                 Position = TimeSpan.FromTicks(sample.Timestamp);
+                ahead = Position - clock.Elapsed - TimeSpan.FromSeconds(1);
             }
-            if (CurrentState != MediaElementState.Stopped) s.Next(sample.MediaStreamDescription.Type);
+            // as the phone: samples are asked for as the play clock nears them, a second ahead
+            if (CurrentState != MediaElementState.Stopped) s.Next(sample.MediaStreamDescription.Type, ahead);
         }
 
         internal void Failed(MediaStreamSource s, string error)
