@@ -27,8 +27,6 @@ namespace Servers
 
         // What the MMS server did: one line per event ("connect", "play fm1069", "refuse xyz", "pong 3", "close").
         public static readonly ConcurrentQueue<string> Log = new ConcurrentQueue<string>();
-        public static int Streaming;
-        public static long PacketsSent;
 
         const int Port = 1755, PayloadSize = 400, PacketMs = 100, PingMs = 3000;
         static readonly Stopwatch Clock = Stopwatch.StartNew();
@@ -150,7 +148,6 @@ namespace Servers
         static void Stream(NetworkStream s, string station, byte incarnation, Func<uint> nextPing, CancellationToken stop)
         {
             Note("play " + station);
-            Interlocked.Increment(ref Streaming);
             try
             {
                 Send(s, Reply(0x05, 0));
@@ -171,7 +168,6 @@ namespace Servers
                     }
                     byte[] body = p.ToArray();
                     Send(s, Packet(n, incarnation, 0x04, body, 0, body.Length));
-                    Interlocked.Increment(ref PacketsSent);
                     if (now - lastPing >= PingMs)
                     {
                         lastPing = now;
@@ -185,7 +181,6 @@ namespace Servers
             catch (Exception)
             {
             }
-            Interlocked.Decrement(ref Streaming);
         }
 
         // ASF Header Object with a File Properties Object (broadcast) and the audio Stream Properties Object (WMA v2, 22050 Hz mono, 32 kbps).
