@@ -174,6 +174,7 @@ namespace Microsoft.Phone
         public static bool RunAgent(Assembly app, double seconds = 5)
         {
             AppName = app.GetName().Name;
+            Ended = false;
             XElement agent = Manifest(app).Descendants("BackgroundServiceAgent").First();
             Type type = Assembly.Load((string)agent.Attribute("Source")).GetType((string)agent.Attribute("Type"), true);
             if (Application.Current == null) new Application();
@@ -287,6 +288,7 @@ namespace Microsoft.Phone
         /// <summary>Finds a shown element by name; "Control/Inner" reaches inside a user control, "List/N" is a list's item N.</summary>
         public static UIElement Find(string path)
         {
+            if (IsExternal || Ended) return null;
             IEnumerable<UIElement> roots = new UIElement[] { Page }.Concat(popups).Where(r => r != null).ToList();
             UIElement found = null;
             foreach (string name in path.Split('/'))
@@ -443,6 +445,8 @@ namespace Microsoft.Phone
             if (e is ProgressBar) s.Append(((ProgressBar)e).IsIndeterminate ? " busy" : " " + ((ProgressBar)e).Value);
             if (e is Selector) s.Append(" selected " + ((Selector)e).SelectedIndex + " of " + ((Selector)e).Realised.Count);
             if (e is PivotItem) s.Append(" \"" + ((PivotItem)e).Header + "\"");
+            if (e is WebBrowser && ((WebBrowser)e).Source != null) s.Append(" " + ((WebBrowser)e).Source);
+            if (e is MediaElement) s.Append(" " + e);
             return s.ToString();
         }
     }
