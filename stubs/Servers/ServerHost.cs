@@ -16,6 +16,7 @@ namespace Servers
             { "myip.example", MyIp.Handle },
             { "ads.example", AdNetwork.Handle },
             { "radio.weibo.com", NjRadio.HandleProgram },
+            { "myphone.example", MyPhoneScore.Handle },
         };
 
         // One line per server of its own (e.g. TCP): new Action[] { Start, Stop }.

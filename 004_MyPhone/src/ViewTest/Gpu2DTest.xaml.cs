@@ -117,6 +117,7 @@ namespace MyPhone.ViewTest
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             ((Page)MainPage.Current).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=1", UriKind.Relative));
+            e.Cancel = true;
         }
 
         protected override void Cancel()

@@ -142,6 +142,7 @@ namespace MyPhone.ViewTest
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
             (MainPage.Current as Page).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=2", UriKind.Relative));
+            e.Cancel = true;
         }
 
         protected override void Cancel()
