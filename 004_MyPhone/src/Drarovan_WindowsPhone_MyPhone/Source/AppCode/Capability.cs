@@ -21,7 +21,7 @@ namespace MyPhone.Capability
         private List<Thread> _threads;
         private Stopwatch _stopwatch;
         private SynchronizationContext _synchronizationContext;
-        private bool Testing;
+        private volatile bool Testing;
 
         public int Score { get; set; }
 
@@ -76,7 +76,7 @@ namespace MyPhone.Capability
                 long elapsedTime = _stopwatch.ElapsedMilliseconds;
                 if (elapsedTime > 5000)
                 {
-                    int totalRuns = _runningCounts.Sum();
+                    long totalRuns = _runningCounts.Sum(c => (long)c);
                     Score = (int)(totalRuns / elapsedTime);
                     Cancel();
 
