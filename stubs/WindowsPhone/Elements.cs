@@ -223,12 +223,14 @@ namespace System.Windows
 
         internal void InheritedContextChanged()
         {
-            if (!hasDataContext || Bindings.Any(b => b.Target == "DataContext")) ContextChanged();
+            BindingExpression own = Bindings.FirstOrDefault(b => b.Target == "DataContext");
+            if (own != null) own.Apply();
+            else if (!hasDataContext) ContextChanged();
         }
 
         private void ContextChanged()
         {
-            foreach (BindingExpression b in Bindings.ToArray()) b.Apply();
+            foreach (BindingExpression b in Bindings.Where(b => b.Target != "DataContext").ToArray()) b.Apply();
             foreach (UIElement c in ChildElements.ToArray())
             {
                 var fe = c as FrameworkElement;

@@ -160,7 +160,7 @@ namespace System.Windows.Controls
                     while (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
                     var failed = new NavigationFailedEventArgs { Uri = uri, Exception = ex };
                     if (NavigationFailed != null) NavigationFailed(this, failed);
-                    if (!failed.Handled) throw ex;
+                    if (!failed.Handled) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex).Throw();
                     return false;
                 }
             }

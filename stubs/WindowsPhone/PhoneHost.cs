@@ -322,6 +322,7 @@ namespace Microsoft.Phone
         /// <summary>A tap: a button clicks, an app bar button (by its text) clicks, a list item is selected, anything else gets Tap.</summary>
         public static void Tap(string path)
         {
+            if (Find(path) == null && FindBarItem(path) == null) throw new ArgumentException("Nothing named " + path + " is shown");
             Do(() =>
             {
                 UIElement e = Find(path);
