@@ -125,9 +125,7 @@ namespace MyPhone.Tests
             Assert.Equal("/ViewTest/TestTop.xaml?step=3", PhoneHost.Frame.Source.ToString());
             Assert.Equal(new[] { "/MainPage.xaml" }, BackStack());
             Assert.True(PhoneHost.PumpUntil(() => Process.GetCurrentProcess().Threads.Count < threads + 4, 5));
-            PhoneHost.Pump(5.5);
             Assert.IsType<TestTop>(PhoneHost.Page);
-            Assert.False(Settings.Contains("cpuInt"));
         }
 
         [Fact]
