@@ -20,11 +20,10 @@ namespace MyPhone.Tests
         private static IsolatedStorageSettings Settings { get { return IsolatedStorageSettings.ApplicationSettings; } }
         private readonly List<string> said = new List<string>();
 
-        /// <summary>A phone that has not run the benchmark (or has, with the total given), the score service holding the other users' scores given.</summary>
+        /// <summary>A phone that has not run the benchmark, the score service up and holding no score.</summary>
         public BenchmarkTests()
         {
             Dispose();
-            ServerHost.Start();
             PhoneHost.Said += Listen;
         }
 
@@ -33,12 +32,13 @@ namespace MyPhone.Tests
             lock (said) said.Add(s);
         }
 
+        /// <summary>The score service holds these other users' scores (device, score, ...).</summary>
         private static void Holds(params object[] deviceScore)
         {
             for (int i = 0; i < deviceScore.Length; i += 2) MyPhoneScore.Scores["user" + i] = new MyPhoneScore.Entry { Device = (string)deviceScore[i], Score = (int)deviceScore[i + 1] };
         }
 
-        /// <summary>MainPage, then TestTop by the home button, as a person gets there.</summary>
+        /// <summary>MainPage, then TestTop by the home button, as a person gets there (after a run that left the total given).</summary>
         private static void OpenTestTop(int total = 0, bool submitted = false)
         {
             if (total > 0)
