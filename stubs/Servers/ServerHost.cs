@@ -13,12 +13,16 @@ namespace Servers
         static readonly Dictionary<string, Action<HttpListenerContext>> Hosts = new Dictionary<string, Action<HttpListenerContext>>(StringComparer.OrdinalIgnoreCase)
         {
             { "appservice.example", AppService.Handle },
+            { "myip.example", MyIp.Handle },
             { "ads.example", AdNetwork.Handle },
+            { "radio.weibo.com", NjRadio.HandleProgram },
+            { "myphone.example", MyPhoneScore.Handle },
         };
 
         // One line per server of its own (e.g. TCP): new Action[] { Start, Stop }.
         static readonly List<Action[]> Others = new List<Action[]>
         {
+            new Action[] { NjRadio.Start, NjRadio.Stop },
         };
 
         static readonly object Gate = new object();

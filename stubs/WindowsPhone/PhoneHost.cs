@@ -285,7 +285,7 @@ namespace Microsoft.Phone
             });
         }
 
-        /// <summary>Finds a shown element by name; "Control/Inner" reaches inside a user control.</summary>
+        /// <summary>Finds a shown element by name; "Control/Inner" reaches inside a user control, "List/N" is a list's item N.</summary>
         public static UIElement Find(string path)
         {
             if (IsExternal || Ended) return null;
@@ -293,7 +293,10 @@ namespace Microsoft.Phone
             UIElement found = null;
             foreach (string name in path.Split('/'))
             {
-                found = roots.SelectMany(Descendants).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
+                int n;
+                var items = found as ItemsControl;
+                if (items != null && int.TryParse(name, out n)) found = n < items.Realised.Count ? items.Realised[n] : null;
+                else found = roots.SelectMany(Descendants).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
                 if (found == null) return null;
                 roots = new[] { found };
             }
@@ -319,6 +322,7 @@ namespace Microsoft.Phone
         /// <summary>A tap: a button clicks, an app bar button (by its text) clicks, a list item is selected, anything else gets Tap.</summary>
         public static void Tap(string path)
         {
+            if (Find(path) == null && FindBarItem(path) == null) throw new ArgumentException("Nothing named " + path + " is shown");
             Do(() =>
             {
                 UIElement e = Find(path);
@@ -436,14 +440,14 @@ namespace Microsoft.Phone
             if (e is TextBox) s.Append(" \"" + ((TextBox)e).Text + "\"");
             if (e is Image && ((Image)e).Source != null) s.Append(" " + ((Image)e).Source);
             var cc = e as ContentControl;
-            if (cc != null && cc.Content != null && !(cc.Content is UIElement)) s.Append(" \"" + cc.Content + "\"");
+            if (cc != null && cc.Content != null && !(cc.Content is UIElement) && cc.ContentTemplate == null) s.Append(" \"" + cc.Content + "\"");
             if (e is ToggleButton) s.Append(((ToggleButton)e).IsChecked == true ? " checked" : " unchecked");
             if (e is RangeBase && !(e is ProgressBar)) s.Append(" value " + ((RangeBase)e).Value);
             if (e is ProgressBar) s.Append(((ProgressBar)e).IsIndeterminate ? " busy" : " " + ((ProgressBar)e).Value);
             if (e is Selector) s.Append(" selected " + ((Selector)e).SelectedIndex + " of " + ((Selector)e).Realised.Count);
             if (e is PivotItem) s.Append(" \"" + ((PivotItem)e).Header + "\"");
             if (e is WebBrowser && ((WebBrowser)e).Source != null) s.Append(" " + ((WebBrowser)e).Source);
-            if (e is MediaElement) s.Append(" " + ((MediaElement)e).CurrentState);
+            if (e is MediaElement) s.Append(" " + e);
             return s.ToString();
         }
     }
