@@ -13,8 +13,6 @@ namespace System.Windows.Controls
 {
     public enum Orientation { Vertical, Horizontal }
     public enum GridUnitType { Auto, Pixel, Star }
-    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
-    public enum SelectionMode { Single, Multiple, Extended }
 
     public class UIElementCollection : Collection<UIElement>
     {
@@ -116,7 +114,6 @@ namespace System.Windows.Controls
         private static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
         public List<RowDefinition> RowDefinitions { get; } = new List<RowDefinition>();
         public List<ColumnDefinition> ColumnDefinitions { get; } = new List<ColumnDefinition>();
-        public bool ShowGridLines { get; set; }
 
         public static void SetRow(FrameworkElement element, int value) { element.SetValue(RowProperty, value); }
         public static int GetRow(FrameworkElement element) { return (int)element.GetValue(RowProperty); }
@@ -151,7 +148,6 @@ namespace System.Windows.Controls
         public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
         public Thickness Padding { get; set; }
-        public CornerRadius CornerRadius { get; set; }
 
         public UIElement Child
         {
@@ -174,22 +170,14 @@ namespace System.Windows.Controls
         public Thickness Padding { get; set; }
         public double FontSize { get; set; } = 20;
         public FontFamily FontFamily { get; set; }
-        public FontWeight FontWeight { get; set; }
         public bool IsEnabled { get; set; } = true;
-        public bool IsTabStop { get; set; }
         public HorizontalAlignment HorizontalContentAlignment { get; set; }
         public VerticalAlignment VerticalContentAlignment { get; set; }
-        public ControlTemplate Template { get; set; }
 
         public bool Focus()
         {
             return true;
         }
-    }
-
-    public class ControlTemplate
-    {
-        public Type TargetType { get; set; }
     }
 
     public class ContentControl : Control
@@ -254,60 +242,22 @@ namespace System.Windows.Controls
     {
     }
 
-    public class HyperlinkButton : ButtonBase
-    {
-        public Uri NavigateUri { get; set; }
-        public string TargetName { get; set; }
-    }
-
-    public class CheckBox : ToggleButton
-    {
-    }
-
-    public class RadioButton : ToggleButton
-    {
-        public string GroupName { get; set; }
-    }
-
     public class TextBlock : FrameworkElement
     {
         public string Text { get; set; } = "";
         public Brush Foreground { get; set; }
         public double FontSize { get; set; } = 20;
         public FontFamily FontFamily { get; set; }
-        public FontWeight FontWeight { get; set; }
         public TextWrapping TextWrapping { get; set; }
-        public TextAlignment TextAlignment { get; set; }
-        public Thickness Padding { get; set; }
-        public double LineHeight { get; set; }
-    }
-
-    public class TextBox : Control
-    {
-        public string Text { get; set; } = "";
-        public TextWrapping TextWrapping { get; set; }
-        public TextAlignment TextAlignment { get; set; }
-        public bool IsReadOnly { get; set; }
-        public bool AcceptsReturn { get; set; }
     }
 
     public class Image : FrameworkElement
     {
         public ImageSource Source { get; set; }
         public Stretch Stretch { get; set; } = Stretch.Uniform;
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
-    }
-
-    public class ExceptionRoutedEventArgs : RoutedEventArgs
-    {
-        public Exception ErrorException { get; internal set; }
     }
 
     public class ItemCollection : ObservableCollection<object>
-    {
-    }
-
-    public class ItemsPanelTemplate
     {
     }
 
@@ -317,8 +267,6 @@ namespace System.Windows.Controls
         private DataTemplate itemTemplate;
         internal readonly List<UIElement> Realised = new List<UIElement>();
         public ItemCollection Items { get; private set; }
-        public ItemsPanelTemplate ItemsPanel { get; set; }
-        public string DisplayMemberPath { get; set; }
 
         public ItemsControl()
         {
@@ -403,26 +351,10 @@ namespace System.Windows.Controls
 
     public class ListBox : Selector
     {
-        public SelectionMode SelectionMode { get; set; }
-
-        public void ScrollIntoView(object item)
-        {
-        }
-    }
-
-    public class ListBoxItem : ContentControl
-    {
-        public bool IsSelected { get; set; }
     }
 
     public class ScrollViewer : ContentControl
     {
-        public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
-
-        public void ScrollToVerticalOffset(double offset)
-        {
-        }
     }
 
     public class ProgressBar : RangeBase
@@ -610,43 +542,3 @@ namespace System.Windows.Controls.Primitives
     }
 }
 
-namespace System.Windows
-{
-    public class FontWeight
-    {
-        internal string Name;
-
-        public override string ToString()
-        {
-            return Name;
-        }
-    }
-
-    public static class FontWeights
-    {
-        public static FontWeight Normal { get; } = new FontWeight { Name = "Normal" };
-        public static FontWeight Bold { get; } = new FontWeight { Name = "Bold" };
-        public static FontWeight SemiBold { get; } = new FontWeight { Name = "SemiBold" };
-        public static FontWeight Light { get; } = new FontWeight { Name = "Light" };
-    }
-}
-
-namespace System.Windows.Shapes
-{
-    public class Shape : FrameworkElement
-    {
-        public Brush Fill { get; set; }
-        public Brush Stroke { get; set; }
-        public double StrokeThickness { get; set; }
-    }
-
-    public class Rectangle : Shape
-    {
-        public double RadiusX { get; set; }
-        public double RadiusY { get; set; }
-    }
-
-    public class Ellipse : Shape
-    {
-    }
-}

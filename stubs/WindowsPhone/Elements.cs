@@ -14,8 +14,6 @@ namespace System.Windows
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextWrapping { NoWrap, Wrap }
-    public enum TextAlignment { Left, Center, Right, Justify }
-    public enum FlowDirection { LeftToRight, RightToLeft }
 
     public struct Thickness
     {
@@ -36,16 +34,6 @@ namespace System.Windows
         public override string ToString()
         {
             return Left + "," + Top + "," + Right + "," + Bottom;
-        }
-    }
-
-    public struct CornerRadius
-    {
-        public double TopLeft { get; set; }
-
-        public CornerRadius(double uniform) : this()
-        {
-            TopLeft = uniform;
         }
     }
 
@@ -99,8 +87,6 @@ namespace System.Windows
         public Visibility Visibility { get; set; }
         public double Opacity { get; set; } = 1;
         public Projection Projection { get; set; }
-        public Transform RenderTransform { get; set; }
-        public Point RenderTransformOrigin { get; set; }
         public bool IsHitTestVisible { get; set; } = true;
         public Size DesiredSize { get; internal set; }
 
@@ -171,7 +157,6 @@ namespace System.Windows
         public Thickness Margin { get; set; }
         public HorizontalAlignment HorizontalAlignment { get; set; }
         public VerticalAlignment VerticalAlignment { get; set; }
-        public FlowDirection FlowDirection { get; set; }
 
         public double ActualWidth
         {
@@ -191,7 +176,6 @@ namespace System.Windows
         public event RoutedEventHandler Loaded;
         public event RoutedEventHandler Unloaded;
         public event EventHandler LayoutUpdated;
-        public event SizeChangedEventHandler SizeChanged;
 
         public ResourceDictionary Resources
         {
@@ -268,13 +252,6 @@ namespace System.Windows
         {
             if (Unloaded != null) Unloaded(this, new RoutedEventArgs { OriginalSource = this });
         }
-    }
-
-    public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
-
-    public class SizeChangedEventArgs : RoutedEventArgs
-    {
-        public Size NewSize { get; internal set; }
     }
 
     public class ResourceDictionary : IDictionary<object, object>

@@ -76,12 +76,6 @@ namespace System.Windows.Media
         }
     }
 
-    public class ImageBrush : Brush
-    {
-        public ImageSource ImageSource { get; set; }
-        public Stretch Stretch { get; set; }
-    }
-
     public enum Stretch { None, Fill, Uniform, UniformToFill }
 
     public class FontFamily
@@ -112,36 +106,6 @@ namespace System.Windows.Media
         public double RotationZ { get; set; }
         public double CenterOfRotationX { get; set; }
         public double CenterOfRotationY { get; set; }
-    }
-
-    public class Transform : DependencyObject
-    {
-    }
-
-    public class TranslateTransform : Transform
-    {
-        public double X { get; set; }
-        public double Y { get; set; }
-    }
-
-    public class ScaleTransform : Transform
-    {
-        public double ScaleX { get; set; } = 1;
-        public double ScaleY { get; set; } = 1;
-    }
-
-    public class RotateTransform : Transform
-    {
-        public double Angle { get; set; }
-    }
-
-    public class CompositeTransform : Transform
-    {
-        public double TranslateX { get; set; }
-        public double TranslateY { get; set; }
-        public double ScaleX { get; set; } = 1;
-        public double ScaleY { get; set; } = 1;
-        public double Rotation { get; set; }
     }
 
     public static class VisualTreeHelper

@@ -252,13 +252,8 @@ namespace Microsoft.Phone.Controls
         public PageOrientation Orientation { get; set; } = PageOrientation.Portrait;
         public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
         public event EventHandler<CancelEventArgs> BackKeyPress;
-        public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
 
         protected virtual void OnBackKeyPress(CancelEventArgs e)
-        {
-        }
-
-        protected virtual void OnOrientationChanged(OrientationChangedEventArgs e)
         {
         }
 
@@ -267,10 +262,5 @@ namespace Microsoft.Phone.Controls
             if (BackKeyPress != null) BackKeyPress(this, e);
             OnBackKeyPress(e);
         }
-    }
-
-    public class OrientationChangedEventArgs : EventArgs
-    {
-        public PageOrientation Orientation { get; private set; }
     }
 }

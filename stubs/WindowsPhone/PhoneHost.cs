@@ -437,7 +437,6 @@ namespace Microsoft.Phone
         {
             var s = new StringBuilder();
             if (e is TextBlock) s.Append(" \"" + ((TextBlock)e).Text + "\"");
-            if (e is TextBox) s.Append(" \"" + ((TextBox)e).Text + "\"");
             if (e is Image && ((Image)e).Source != null) s.Append(" " + ((Image)e).Source);
             var cc = e as ContentControl;
             if (cc != null && cc.Content != null && !(cc.Content is UIElement) && cc.ContentTemplate == null) s.Append(" \"" + cc.Content + "\"");

@@ -21,21 +21,6 @@ namespace Microsoft.Phone.Controls
         public object Header { get; set; }
     }
 
-    public class Panorama : Selector
-    {
-        public object Title { get; set; }
-
-        internal override bool AlwaysSelects
-        {
-            get { return true; }
-        }
-    }
-
-    public class PanoramaItem : ContentControl
-    {
-        public object Header { get; set; }
-    }
-
     public class ListPicker : Selector
     {
         public object Header { get; set; }

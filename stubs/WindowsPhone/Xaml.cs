@@ -35,7 +35,7 @@ namespace System.Windows.Markup
     public class XamlLoader
     {
         private const string X = "http://schemas.microsoft.com/winfx/2006/xaml";
-        private static readonly string[] DefaultNamespaces = { "System.Windows.Controls", "System.Windows", "System.Windows.Controls.Primitives", "System.Windows.Media", "System.Windows.Media.Imaging", "System.Windows.Media.Animation", "System.Windows.Shapes", "System.Windows.Documents", "System.Windows.Data" };
+        private static readonly string[] DefaultNamespaces = { "System.Windows.Controls", "System.Windows", "System.Windows.Controls.Primitives", "System.Windows.Media", "System.Windows.Media.Imaging", "System.Windows.Media.Animation", "System.Windows.Documents", "System.Windows.Data" };
         private static readonly ConditionalWeakTable<object, Dictionary<string, object>> Scopes = new ConditionalWeakTable<object, Dictionary<string, object>>();
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
         private static ResourceDictionary theme;
@@ -304,9 +304,8 @@ namespace System.Windows.Markup
             if (t == typeof(long)) return long.Parse(s, inv);
             if (t == typeof(float)) return float.Parse(s, inv);
             if (t == typeof(bool)) return bool.Parse(s.Trim());
-            double[] n = t == typeof(Thickness) || t == typeof(CornerRadius) || t == typeof(Point) ? s.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(x => double.Parse(x, inv)).ToArray() : null;
+            double[] n = t == typeof(Thickness) || t == typeof(Point) ? s.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(x => double.Parse(x, inv)).ToArray() : null;
             if (t == typeof(Thickness)) return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
-            if (t == typeof(CornerRadius)) return new CornerRadius(n[0]);
             if (t == typeof(Point)) return new Point(n[0], n[1]);
             if (t == typeof(GridLength)) return GridLength.Parse(s);
             if (t == typeof(Color)) return Color.Parse(s);

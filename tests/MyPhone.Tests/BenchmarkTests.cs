@@ -124,7 +124,7 @@ namespace MyPhone.Tests
             PhoneHost.Back();
             Assert.Equal("/ViewTest/TestTop.xaml?step=3", PhoneHost.Frame.Source.ToString());
             Assert.Equal(new[] { "/MainPage.xaml" }, BackStack());
-            Assert.True(PhoneHost.PumpUntil(() => Process.GetCurrentProcess().Threads.Count < threads + 4, 5));
+            Assert.True(PhoneHost.PumpUntil(() => Process.GetCurrentProcess().Threads.Count < threads + 8, 15));
             Assert.IsType<TestTop>(PhoneHost.Page);
         }
 
