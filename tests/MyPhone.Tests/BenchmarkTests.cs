@@ -124,7 +124,11 @@ namespace MyPhone.Tests
             PhoneHost.Back();
             Assert.Equal("/ViewTest/TestTop.xaml?step=3", PhoneHost.Frame.Source.ToString());
             Assert.Equal(new[] { "/MainPage.xaml" }, BackStack());
-            Assert.True(PhoneHost.PumpUntil(() => Process.GetCurrentProcess().Threads.Count < threads + 8, 15));
+            // The 16 threads spin on two cores while they run: once they end, the process is nearly idle.
+            PhoneHost.Pump(1);
+            TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+            PhoneHost.Pump(1);
+            Assert.True((Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalSeconds < 0.8);
             Assert.IsType<TestTop>(PhoneHost.Page);
         }
 
