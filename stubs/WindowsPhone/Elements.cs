@@ -260,7 +260,7 @@ namespace System.Windows
 
         public object this[object key]
         {
-            get { object v; return items.TryGetValue(key, out v) ? v : Application.Current != null && this == Application.Current.Resources ? System.Windows.Markup.XamlLoader.Theme[key] : null; }
+            get { object v; return items.TryGetValue(key, out v) ? v : null; }
             set { items[key] = value; }
         }
 
