@@ -322,13 +322,12 @@ namespace Microsoft.Phone
         /// <summary>A tap: a button clicks, an app bar button (by its text) clicks, a list item is selected, anything else gets Tap.</summary>
         public static void Tap(string path)
         {
-            if (Find(path) == null && FindBarItem(path) == null) throw new ArgumentException("Nothing named " + path + " is shown");
+            UIElement e = Find(path);
+            ApplicationBarMenuItem item = e == null ? FindBarItem(path) : null;
+            if (e == null && item == null) throw new ArgumentException("Nothing named " + path + " is shown");
             Do(() =>
             {
-                UIElement e = Find(path);
-                ApplicationBarMenuItem item = e == null ? FindBarItem(path) : null;
                 if (item != null) { item.PerformClick(); return; }
-                if (e == null) throw new ArgumentException("Nothing named " + path + " is shown");
                 var button = e as ButtonBase;
                 if (button != null) { button.PerformClick(); return; }
                 e.RaiseTap();
