@@ -1,4 +1,4 @@
-// Stand-in for MyPhone's score service (myphone.example/score.php): keeps signed scores, answers the ranking and the devices' top list.
+// Stand-in for MyPhone's score service (myphone.example/score.php): keeps signed scores, answers the ranking and the devices' top list, or "0" while it holds none.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
@@ -44,8 +44,14 @@ namespace Servers
                 Scores[user] = new Entry { Device = (q["dm"] + " " + q["dn"]).Trim(), Score = score, Region = q["region"] };
             }
             Entry[] all = Scores.Values.ToArray();
+            // Nothing to report: the app's own check reads "0" as no data.
+            if (all.Length == 0)
+            {
+                ServerHost.Reply(ctx, "0");
+                return;
+            }
             // Ranking: the share of users (in %) whose score is lower; a device's s is its users' mean, p its share of users ×10000.
-            double ranking = all.Length == 0 ? 0 : Math.Round(100.0 * all.Count(e => e.Score < score) / all.Length, 1);
+            double ranking = Math.Round(100.0 * all.Count(e => e.Score < score) / all.Length, 1);
             var list = all.GroupBy(e => e.Device).Select(g => new { n = g.Key, s = (int)g.Average(e => e.Score), p = g.Count() * 10000 / all.Length })
                 .OrderByDescending(d => d.s).Take(20);
             ServerHost.Reply(ctx, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new { Ranking = ranking, Scores = list })), "application/json");

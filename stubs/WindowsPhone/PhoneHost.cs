@@ -146,6 +146,8 @@ namespace Microsoft.Phone
             EndedBy = null;
             IsExternal = false;
             popups.Clear();
+            // A start is a new app process: the last one's pages are off the screen, so nothing added to them loads.
+            if (Frame != null) Unload(Frame);
             AppName = appType.Assembly.GetName().Name;
             if (uri == null)
             {

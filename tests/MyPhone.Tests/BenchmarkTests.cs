@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone;
+using MyPhone.Model;
 using MyPhone.ViewModel;
 using MyPhone.ViewTest;
 using Servers;
@@ -55,9 +56,12 @@ namespace MyPhone.Tests
         public void Dispose()
         {
             PhoneHost.Said -= Listen;
+            ScoreVM.Score.Total = 0;
             foreach (string k in Keys) Settings.Remove(k);
             Settings.Save();
             ScoreTopVM.ScoreTop.ItemsJson = "";
+            ScoreTopVM.ScoreTop.Items = new List<ScoreTop>();
+            ScoreTopVM.PopularityTop.Items = new List<ScoreTop>();
             MyPhoneScore.Scores.Clear();
             ServerHost.Start();
         }
@@ -75,7 +79,6 @@ namespace MyPhone.Tests
         [Fact]
         public void TheTestButtonRunsTheFourTestsInTurnThenTestTopShowsAndSubmitsTheScores()
         {
-            Holds("HTC Titan", 1);
             OpenTestTop();
             var pages = new List<Type>();
             PhoneHost.Tap("btnTest");
@@ -99,7 +102,6 @@ namespace MyPhone.Tests
         [Fact]
         public void BackOnAGpuTestStopsItsTimerAndReturnsToTestTop()
         {
-            Holds("HTC Titan", 1);
             OpenTestTop();
             PhoneHost.Tap("btnTest");
             Assert.IsType<Gpu2DTest>(PhoneHost.Page);
@@ -116,7 +118,6 @@ namespace MyPhone.Tests
         [Fact]
         public void BackOnACpuTestEndsItsThreadsAndReturnsToTestTop()
         {
-            Holds("HTC Titan", 1);
             OpenTestTop();
             int threads = Process.GetCurrentProcess().Threads.Count;
             PhoneHost.Tap("btnTest");
@@ -130,6 +131,16 @@ namespace MyPhone.Tests
             PhoneHost.Pump(1);
             Assert.True((Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalSeconds < 0.8);
             Assert.IsType<TestTop>(PhoneHost.Page);
+        }
+
+        [Fact]
+        public void TestTopOnAServiceHoldingNoScoresShowsZeroAndEmptyListsWithoutAMessage()
+        {
+            OpenTestTop();
+            Assert.Equal("0", Texts("root")[11]);
+            Assert.Empty(Texts("listBox"));
+            Assert.Empty(Texts("listBox2"));
+            Assert.DoesNotContain(said, s => s.StartsWith("MessageBox"));
         }
 
         [Fact]
@@ -174,7 +185,6 @@ namespace MyPhone.Tests
         [Fact]
         public void TheIxronorAdFailsOnThePlaceholderIdAndSmartMadHasNoAdSoThePageShowsWithout()
         {
-            Holds("HTC Titan", 1);
             OpenTestTop();
             var panel = (Grid)PhoneHost.Find("ContentPanel");
             Assert.Empty(panel.Children.OfType<Com.IXRONOR.Ads.WindowsPhone7.SDK.View.AdControl>());
