@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone;
+using MyPhone.Capability;
 using MyPhone.Model;
 using MyPhone.ViewModel;
 using MyPhone.ViewTest;
@@ -119,17 +120,16 @@ namespace MyPhone.Tests
         public void BackOnACpuTestEndsItsThreadsAndReturnsToTestTop()
         {
             OpenTestTop();
-            int threads = Process.GetCurrentProcess().Threads.Count;
             PhoneHost.Tap("btnTest");
-            Assert.True(PhoneHost.PumpUntil(() => PhoneHost.Page is CpuIntTest && Process.GetCurrentProcess().Threads.Count >= threads + 12, 30));
+            Cpu cpu = null;
+            Func<string, object> field = name => typeof(Cpu).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cpu);
+            // Under way: each of the CPU test's 16 threads has passed its start and counted.
+            Assert.True(PhoneHost.PumpUntil(() => PhoneHost.Page is CpuIntTest && (cpu = (Cpu)typeof(CpuIntTest).GetField("_cpu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PhoneHost.Page)) != null && ((int[])field("_runningCounts")).All(c => c > 0), 60));
             PhoneHost.Back();
             Assert.Equal("/ViewTest/TestTop.xaml?step=3", PhoneHost.Frame.Source.ToString());
             Assert.Equal(new[] { "/MainPage.xaml" }, BackStack());
-            // The 16 threads spin on two cores while they run: once they end, the process is nearly idle.
-            PhoneHost.Pump(1);
-            TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
-            PhoneHost.Pump(1);
-            Assert.True((Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalSeconds < 0.8);
+            // Left running, the threads would end only with the test's own 5 s run.
+            Assert.True(PhoneHost.PumpUntil(() => (int)field("_runningThreadCount") == 0, 3));
             Assert.IsType<TestTop>(PhoneHost.Page);
         }
 
