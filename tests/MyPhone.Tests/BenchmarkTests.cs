@@ -134,6 +134,14 @@ namespace MyPhone.Tests
         }
 
         [Fact]
+        public void CancellingTheGpuDataBeforeAnyLoadReturns()
+        {
+            // Cancel runs on a task of its own, so one that never returns fails the test instead of hanging it.
+            Assert.True(System.Threading.Tasks.Task.Run(new Gpu().Cancel).Wait(3000));
+            Assert.Empty(Gpu.Sprite2Ds);
+        }
+
+        [Fact]
         public void TestTopOnAServiceHoldingNoScoresShowsZeroAndEmptyListsWithoutAMessage()
         {
             OpenTestTop();

@@ -166,12 +166,12 @@ namespace MyPhone.Capability
         public static int Sprite2DCount = 15360;
         public static int Sprite3DCount = 861;
         
-        private bool _cancelling;
-        private bool _cancelled;
+        private volatile bool _cancelling;
+        private volatile bool _cancelled = true;
         private SynchronizationContext _synchronizationContext;
 
-        private static List<Texture2D> _sprite2Ds;
-        private static List<PolygonHelper> _sprite3Ds;
+        private static List<Texture2D> _sprite2Ds = new List<Texture2D>();
+        private static List<PolygonHelper> _sprite3Ds = new List<PolygonHelper>();
         public static List<Texture2D> Sprite2Ds
         {
             get { return _sprite2Ds; }
@@ -187,6 +187,7 @@ namespace MyPhone.Capability
          
                 _synchronizationContext = SynchronizationContext.Current;
                 _cancelled = false;
+                _cancelling = false;
 
                 if (_sprite2Ds == null)
                 {
@@ -223,6 +224,7 @@ namespace MyPhone.Capability
                         _cancelled = true;
                         return;
                     }
+                    _cancelled = true;
                     _synchronizationContext.Post(param0 => OnInitDataCompleted(), null);
                 });
         }
