@@ -89,6 +89,27 @@ namespace MyPhone.Tests
         }
 
         [Fact]
+        public void GpsStartedAgainIsStoppedByClose()
+        {
+            PhoneHost.Start(typeof(App), "/ViewDevice/MyView.xaml?type=gps");
+            try
+            {
+                PhoneHost.SetSetting("gps", "32.05 118.78");
+                PhoneHost.Tap("Low accuracy");
+                Assert.True(PhoneHost.PumpUntil(() => Texts("ContentPanel")[5] == "118.780"));
+                PhoneHost.Tap("High accuracy");
+                PhoneHost.Tap("Close");
+                PhoneHost.SetSetting("gps", "30 119");
+                PhoneHost.Pump(0.3);
+                Assert.Equal(new[] { "GPS Closed", " ", " " }, Texts("ContentPanel").Skip(3).Where((t, i) => i % 2 == 0));
+            }
+            finally
+            {
+                PhoneHost.SetSetting("gps", "");
+            }
+        }
+
+        [Fact]
         public void GpsShowsDeniedWhenTheLocationServiceIsOff()
         {
             PhoneHost.Start(typeof(App), "/ViewDevice/MyView.xaml?type=gps");

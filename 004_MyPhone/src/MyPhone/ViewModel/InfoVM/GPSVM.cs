@@ -28,6 +28,7 @@ namespace MyPhone.ViewModel
 
         private void StartLocationService(GeoPositionAccuracy accuracy)
         {
+            _watcher.Stop();
             _watcher = new GeoCoordinateWatcher(accuracy);
             _watcher.MovementThreshold = 20;
             _watcher.StatusChanged += new EventHandler<GeoPositionStatusChangedEventArgs>(_watcher_StatusChanged);
