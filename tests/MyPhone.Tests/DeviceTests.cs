@@ -135,6 +135,29 @@ namespace MyPhone.Tests
             Assert.Equal("X：100\nY：200", Texts("ContentPanel")[1]);
             PhoneHost.SetSetting("touch", "");
             Assert.True(PhoneHost.PumpUntil(() => Texts("ContentPanel").Where((t, i) => i % 2 == 1).All(t => t == " ")));
+            PhoneHost.Back();
+        }
+
+        [Fact]
+        public void LeavingTheMultitouchPageStopsReadingTheFingersAndOpeningItAgainStartsAgain()
+        {
+            PhoneHost.Start(typeof(App));
+            PhoneHost.Tap("deviceView/listBox/8");
+            ObservableCollection<Info> infos = VMLocator.Instance.MultiTouchVM.Infos;
+            PhoneHost.Back();
+            try
+            {
+                PhoneHost.SetSetting("touch", "100,200");
+                PhoneHost.Pump(0.3);
+                Assert.Equal(" ", infos[0].Content);
+                PhoneHost.Tap("deviceView/listBox/8");
+                Assert.True(PhoneHost.PumpUntil(() => Texts("ContentPanel")[1] == "X：100\nY：200"));
+                PhoneHost.Back();
+            }
+            finally
+            {
+                PhoneHost.SetSetting("touch", "");
+            }
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace MyPhone.ViewDevice
             {
                 this.DataContext = VMLocator.Instance.MultiTouchVM.Infos;
                 this.title.Text = AppResources.MultiTouch;
+                VMLocator.Instance.MultiTouchVM.Start();
             }
             else if (type == "gyroscope")
             {
@@ -39,6 +40,15 @@ namespace MyPhone.ViewDevice
                 this.ApplicationBar = VMLocator.Instance.GPSVM.GetAppBar();
             }
             base.OnNavigatedTo(e);
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            if (NavigationContext.QueryString["type"] == "multitouch")
+            {
+                VMLocator.Instance.MultiTouchVM.Stop();
+            }
+            base.OnNavigatedFrom(e);
         }
     }
 }

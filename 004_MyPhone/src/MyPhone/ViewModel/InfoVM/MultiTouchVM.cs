@@ -21,8 +21,17 @@ namespace MyPhone.ViewModel
                 itemList.Add(new Model.Info() { Name = AppResources.TouchPoint + "2", Content = " " });
                 itemList.Add(new Model.Info() { Name = AppResources.TouchPoint + "3", Content = " " });
                 itemList.Add(new Model.Info() { Name = AppResources.TouchPoint + "4", Content = " " });
-            CompositionTarget.Rendering += CompositionTarget_Rendering;
             return itemList;
+        }
+
+        public void Start()
+        {
+            CompositionTarget.Rendering += CompositionTarget_Rendering;
+        }
+
+        public void Stop()
+        {
+            CompositionTarget.Rendering -= CompositionTarget_Rendering;
         }
 
         private void CompositionTarget_Rendering(object sender, EventArgs e)
