@@ -124,6 +124,7 @@ namespace MyPhone.ViewTest
         {
             SharedGraphicsDeviceManager.Current.GraphicsDevice.SetSharingMode(false);
             _timer.Stop();
+            _spriteBatch.Dispose();
             _stopwatch.Stop();
             _frameCount = 0;
             _renderCount = 0;

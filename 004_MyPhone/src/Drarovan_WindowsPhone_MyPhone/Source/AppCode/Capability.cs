@@ -91,6 +91,7 @@ namespace MyPhone.Capability
         public void Cancel()
         {
             _stopwatch.Stop();
+            System.Windows.Media.CompositionTarget.Rendering -= CompositionTarget_Rendering;
             if (this.Testing)
             {
                 this.Testing = false;

@@ -150,6 +150,7 @@ namespace MyPhone.ViewTest
             Microsoft.Xna.Framework.SharedGraphicsDeviceManager.Current.GraphicsDevice.SetSharingMode(false);
 
             _timer.Stop();
+            _spriteBatch.Dispose();
             _stopwatch.Stop();
 
             _frameCount = 0;
