@@ -147,6 +147,8 @@ namespace System.Windows.Media.Imaging
             streamSource.CopyTo(ms);
             Bytes = ms.ToArray();
             ReadSize();
+            // The phone decodes PNG and JPEG only; anything else makes SetSource throw.
+            if (PixelWidth == 0) throw new Exception("Unspecified error");
         }
 
         /// <summary>Reads the size from a PNG or JPEG header, as the decoder would.</summary>

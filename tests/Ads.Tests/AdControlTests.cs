@@ -160,6 +160,19 @@ namespace Ads.Tests
         }
 
         [Fact]
+        public void AnImageThatCannotBeDecodedFailsItsLoadUncachedAndTheNextAdIsShown()
+        {
+            // ads.example serves a name not ending in ".png" as video bytes, which no image decoder reads.
+            AdNetwork.Ads.Add(new AdNetwork.Ad { Id = "521", Type = "img", Picture = "banner521.jpg", Action = "browser", Target = "http://ads.example/p/521" });
+            Open("5521", "521", "101");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received")));
+            Assert.Equal("failed NetError", ((MainPage)PhoneHost.Page).Events[0]);
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                Assert.DoesNotContain(store.GetDirectoryNames("allyesfolder*"), d => store.FileExists(d + "/521imbanner521.jpg"));
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
         public void AboveTwentyCachedFilesTheAdsOwnCacheIsPrunedSoAnAdComingBackIsFetchedAgain()
         {
             AdNetwork.Ads.Add(new AdNetwork.Ad { Id = "511", Type = "img", Picture = "banner511.png", Action = "browser", Target = "http://ads.example/p/511" });

@@ -785,7 +785,9 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 
 			if (type.Equals("image")) {
 
-				SaveImageFromStream(state.streamResponse, "allyesfolder" + adInstanceFlag.ToString(), adContentGrid.AdEtity.ad + "im" + AdUtil.SplitString(imageName, "/"));
+				if (!SaveImageFromStream(state.streamResponse, "allyesfolder" + adInstanceFlag.ToString(), adContentGrid.AdEtity.ad + "im" + AdUtil.SplitString(imageName, "/"))) {
+					return false;
+				}
 			} else {
 				if (!SaveVideoFromStream(state.streamResponse, "allyesfolder" + adInstanceFlag.ToString(), adContentGrid.AdEtity.ad + "im" + AdUtil.SplitString(imageName, "/"))) {
 					return false;
@@ -876,13 +878,15 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// <param name="imageStream">A parameter is a stream of image</param>
 		/// <param name="dir">A parameter is a dir of image</param>
 		/// <param name="fileName">A parameter is a file name of image</param>
-		private void SaveImageFromStream(Stream imageStream, string dir, string fileName) {
+		/// <returns>True if save successfully.</returns>
+		private bool SaveImageFromStream(Stream imageStream, string dir, string fileName) {
 
 			if (null == imageStream) {
-				return; 
+				return false; 
 			}
 
 			AutoResetEvent autoResetEvent = new AutoResetEvent(false);
+			bool saved = false;
 
 			/* Open isolatedStorageFile */
 			using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication()) {
@@ -896,22 +900,33 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				}
 				IsolatedStorageFileStream fileStram = file.CreateFile(dir + "//" + fileName);
 				if (null == fileStram) {
-					return;
+					return false;
 				}
 				hostPage.Dispatcher.BeginInvoke(() => {
-					BitmapImage bitmap = new BitmapImage();
-					bitmap.SetSource(imageStream);
-					WriteableBitmap writeableBitmap = new WriteableBitmap(bitmap);
-					writeableBitmap.SaveJpeg(fileStram, writeableBitmap.PixelWidth, writeableBitmap.PixelHeight, 0, 85);
-					bitmap.UriSource = null;
-					fileStram.Close();
-					imageStream.Close();
-					autoResetEvent.Set();
+					try {
+						BitmapImage bitmap = new BitmapImage();
+						bitmap.SetSource(imageStream);
+						WriteableBitmap writeableBitmap = new WriteableBitmap(bitmap);
+						writeableBitmap.SaveJpeg(fileStram, writeableBitmap.PixelWidth, writeableBitmap.PixelHeight, 0, 85);
+						bitmap.UriSource = null;
+						saved = true;
+					} catch (Exception) {
+					} finally {
+						fileStram.Close();
+						imageStream.Close();
+						autoResetEvent.Set();
+					}
 				});
 
 				autoResetEvent.WaitOne();
 				autoResetEvent.Close();
+
+				/* The image can not be decoded, so delete the file and don't buffer it */
+				if (!saved) {
+					file.DeleteFile(dir + "//" + fileName);
+				}
 			}
+			return saved;
 		}
 
 		/// <summary>
