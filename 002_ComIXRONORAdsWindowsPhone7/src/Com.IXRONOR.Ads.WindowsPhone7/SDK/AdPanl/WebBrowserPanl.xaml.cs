@@ -290,10 +290,14 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
        
         ~WebBrowserPanl()
         {
-            webBrowser1.Navigating -= new EventHandler<NavigatingEventArgs>(Browser_Navigating);
-            webBrowser1.Navigated -= new EventHandler<System.Windows.Navigation.NavigationEventArgs>(Browser_Navigated);
+            //终结器不在UI线程上运行，控件的事件交给UI线程注销
+            this.Dispatcher.BeginInvoke(() =>
+            {
+                webBrowser1.Navigating -= new EventHandler<NavigatingEventArgs>(Browser_Navigating);
+                webBrowser1.Navigated -= new EventHandler<System.Windows.Navigation.NavigationEventArgs>(Browser_Navigated);
 
-            webBrowser1.NavigationFailed -= new System.Windows.Navigation.NavigationFailedEventHandler(NavigationFailedHandler);
+                webBrowser1.NavigationFailed -= new System.Windows.Navigation.NavigationFailedEventHandler(NavigationFailedHandler);
+            });
         }
 
 
