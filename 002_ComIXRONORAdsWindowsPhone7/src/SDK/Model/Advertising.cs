@@ -470,7 +470,8 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// <param name="stateInfo">A parameter is a request object</param>
 		private void tmr_Tick(Object stateInfo) {
 
-			if (timeOut == false ) {
+			/* Only the first of time out and response ends the request */
+			if (Interlocked.Exchange(ref timeOut, true) == false) {
 				HttpWebRequest request = stateInfo as HttpWebRequest;
 				if (null != request) {
 					request.Abort();
@@ -503,7 +504,10 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// </summary>
 		/// <param name="asyncResult">A parameter is a websit response</param>
 		private void handleAdJsonResponse (IAsyncResult asyncResult) {
-			timeOut = true;
+			/* The request is timed out and aborted, the worker has gone on */
+			if (Interlocked.Exchange(ref timeOut, true)) {
+				return;
+			}
 			HttpWebRequest request = null;
 			HttpWebResponse response = null;
 			Stream receiveStream = null;
