@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -89,6 +90,19 @@ namespace Ads.Tests
             Assert.Equal(asked, Asked("2101").Count);
             PhoneHost.Back();
             Assert.True(PhoneHost.PumpUntil(() => Asked("2101").Count > asked, 6));
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
+        public void APageLeftForGoodIsNotKeptByItsAd()
+        {
+            Open("2201", "101");
+            WeakReference page = ShowAdPage("2202");
+            // Back leaves the second ad page for good.
+            PhoneHost.Back();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(page.IsAlive);
             PhoneHost.Tap("OtherPageButton");
         }
 
@@ -213,7 +227,24 @@ namespace Ads.Tests
         static void Open(string publisher, params string[] ads)
         {
             if (ads.Length > 0) AdNetwork.Publishers[publisher] = ads;
-            PhoneHost.Start(typeof(App), "/MainPage.xaml?key=" + Convert.ToBase64String(Encoding.ASCII.GetBytes(publisher + "|adexample|1|1")));
+            PhoneHost.Start(typeof(App), AdPage(publisher));
+        }
+
+        // The example's page with a key (p|a|c|ct) of this publisher.
+        static string AdPage(string publisher)
+        {
+            return "/MainPage.xaml?key=" + Convert.ToBase64String(Encoding.ASCII.GetBytes(publisher + "|adexample|1|1"));
+        }
+
+        // Opens a second ad page over the shown one and waits until its ad is shown and the next one is loaded.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static WeakReference ShowAdPage(string publisher)
+        {
+            AdNetwork.Publishers[publisher] = new[] { "101" };
+            PhoneHost.Frame.Navigate(new Uri(AdPage(publisher), UriKind.Relative));
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received") && Asked(publisher).Count >= 2));
+            PhoneHost.Pump(1);
+            return new WeakReference(PhoneHost.Page);
         }
 
         // The rotation interval the next AdControl takes (AdConstants.showTimeSpan, 30 s on the phone).

@@ -105,6 +105,8 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                 StopShowAdTimer();
             }
             this.hostPage.NavigationService.Navigated -= this.NavigationService_Navigated;
+            //离开页面时注销应用的静态事件，否则离开的页面和本对象一直不能回收；再次加载时重新注册
+            PhoneApplicationService.Current.Deactivated -= Application_Deactivated;
         }
 
         /// <summary>
@@ -134,6 +136,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
             if (!firstLoad)
             {
                 StartShowAdTimer();
+                PhoneApplicationService.Current.Deactivated += new EventHandler<DeactivatedEventArgs>(Application_Deactivated);
             }
             firstLoad = false;
         }
