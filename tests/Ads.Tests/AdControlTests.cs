@@ -140,6 +140,25 @@ namespace Ads.Tests
         }
 
         [Fact]
+        public void ClickReportsLetGoOfTheirConnections()
+        {
+            Open("3202", "102");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received") && Asked("3202").Count >= 2));
+            PhoneHost.Pump(1);
+            int before = Connections();
+            // Each click on the Marketplace ad sends its report in the background.
+            for (int i = 1; i <= 3; i++)
+            {
+                PhoneHost.Tap("Ad");
+                Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Clicks.Count(c => c["pi"] == "3202") == i));
+                PhoneHost.Back();
+            }
+            PhoneHost.Pump(1);
+            Assert.InRange(Connections(), 0, before + 1);
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
         public void UnknownPublisherNoNetworkAndMalformedKeyFailWithTheirCodes()
         {
             Interval(1);
@@ -245,6 +264,12 @@ namespace Ads.Tests
             Assert.True(PhoneHost.PumpUntil(() => Saw("received") && Asked(publisher).Count >= 2));
             PhoneHost.Pump(1);
             return new WeakReference(PhoneHost.Page);
+        }
+
+        // Established connections of this process to port 80 (the hosts' stand-ins).
+        static int Connections()
+        {
+            return System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == 80 && c.State == System.Net.NetworkInformation.TcpState.Established);
         }
 
         // The rotation interval the next AdControl takes (AdConstants.showTimeSpan, 30 s on the phone).

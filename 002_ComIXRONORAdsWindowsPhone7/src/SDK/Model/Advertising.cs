@@ -1498,8 +1498,10 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				request = (HttpWebRequest)WebRequest.Create(new Uri(reportedStirng));
 
 				request.Method = "GET";
+				RequestState state = new RequestState();
+				state.request = request;
 				/* Set a start-up asynchronous request model, and set the call back function */
-				IAsyncResult result = request.BeginGetResponse(new AsyncCallback(handleReportResponse), request);
+				IAsyncResult result = request.BeginGetResponse(new AsyncCallback(handleReportResponse), state);
 
 			} catch (WebException) {
 			} catch (Exception) {
