@@ -139,10 +139,14 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
 
             string re = null;
             int w = sourceString.IndexOf(startTab);
-            string head = sourceString.Substring(0, w + 4);
-            re = sourceString.Substring(w + 4, sourceString.Length - w - 4);
+            if (w < 0)
+                return sourceString;
+            string head = sourceString.Substring(0, w + startTab.Length);
+            re = sourceString.Substring(w + startTab.Length, sourceString.Length - w - startTab.Length);
 
             int p = re.IndexOf(lastTab);
+            if (p < 0)
+                return head;
             re = re.Substring(p, re.Length - p);
             re = head + re;
             return re;
@@ -156,7 +160,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
             int w = sourceString.IndexOf(startTab,  0);
             int p = sourceString.LastIndexOf(lastTab);
             
-            if (w < 0 || p < 0)
+            if (w < 0 || p <= w)
                 return null;
 
             string re = null;
