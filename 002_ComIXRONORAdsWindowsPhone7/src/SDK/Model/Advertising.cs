@@ -287,6 +287,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				fileInfo.Dispose();
 				return cookierInfo;
 			} else {
+				fileInfo.Dispose();
 				return "";
 			}
 

@@ -365,6 +365,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
                 if (!hashExec)
                     break;
             }
+            store.Dispose();
         }
 
         /// <summary>广告缓存图片管理</summary>

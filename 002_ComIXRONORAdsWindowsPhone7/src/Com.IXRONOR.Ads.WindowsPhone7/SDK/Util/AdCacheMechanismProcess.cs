@@ -27,16 +27,16 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
         public void Clear()
         {
             
-            IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
-
-            foreach (string fileName in fileNameList)
+            using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                if (isoStore.FileExists(fileName))
-                    isoStore.DeleteFile(fileName);
+                foreach (string fileName in fileNameList)
+                {
+                    if (isoStore.FileExists(fileName))
+                        isoStore.DeleteFile(fileName);
+                }
+                //清空缓存后fileCount设为0
+                fileCount = 0;
             }
-            //清空缓存后fileCount设为0
-            fileCount = 0;
-            isoStore.Dispose();
 
 
         }
@@ -44,16 +44,15 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
         public void Clear(String[] fileNameList)
         {//fileNameList缓存文件数组
             
-            IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
-
-            foreach (string fileName in fileNameList)
+            using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                if (isoStore.FileExists(fileName))
-                    isoStore.DeleteFile(fileName);
+                foreach (string fileName in fileNameList)
+                {
+                    if (isoStore.FileExists(fileName))
+                        isoStore.DeleteFile(fileName);
+                }
+                fileCount -= fileNameList.Length;
             }
-            fileCount -= fileNameList.Length;
-            
-            isoStore.Dispose();
         }
 
         //获取文件列表
@@ -61,6 +60,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
         {
             IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
             string[] files = isoStore.GetFileNames();
+            fileCount = 0;
             foreach (string file in isoStore.GetFileNames())
             {
                 fileCount++;
@@ -99,6 +99,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
                 if (!swaped)
                     break;
             }
+            isoStore.Dispose();
         }
 
    }
