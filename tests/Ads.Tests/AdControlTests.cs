@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -93,6 +94,19 @@ namespace Ads.Tests
         }
 
         [Fact]
+        public void APageLeftForGoodIsNotKeptByItsAd()
+        {
+            Open("2201", "101");
+            WeakReference page = ShowAdPage("2202");
+            // Back leaves the second ad page for good.
+            PhoneHost.Back();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(page.IsAlive);
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
         public void ClicksOpenTheBrowserAtTheTrackerOrLeaveForMarketplaceAndDialerWithAReport()
         {
             Open("3101", "101");
@@ -122,6 +136,25 @@ namespace Ads.Tests
             Assert.Equal("4008001234", Assert.IsType<PhoneCallTask>(PhoneHost.Launched.Last()).PhoneNumber);
             Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Clicks.Any(c => c["pi"] == "3103" && c["nf"] == "1")));
             PhoneHost.Back();
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
+        public void ClickReportsLetGoOfTheirConnections()
+        {
+            Open("3202", "102");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received") && Asked("3202").Count >= 2));
+            PhoneHost.Pump(1);
+            int before = Connections();
+            // Each click on the Marketplace ad sends its report in the background.
+            for (int i = 1; i <= 3; i++)
+            {
+                PhoneHost.Tap("Ad");
+                Assert.True(PhoneHost.PumpUntil(() => AdNetwork.Clicks.Count(c => c["pi"] == "3202") == i));
+                PhoneHost.Back();
+            }
+            PhoneHost.Pump(1);
+            Assert.InRange(Connections(), 0, before + 1);
             PhoneHost.Tap("OtherPageButton");
         }
 
@@ -156,6 +189,19 @@ namespace Ads.Tests
             Assert.Single(AdNetwork.Fetched, f => f == "banner501.png");
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                 Assert.Contains(store.GetDirectoryNames("allyesfolder*"), d => store.FileExists(d + "/501imbanner501.png"));
+            PhoneHost.Tap("OtherPageButton");
+        }
+
+        [Fact]
+        public void AnImageThatCannotBeDecodedFailsItsLoadUncachedAndTheNextAdIsShown()
+        {
+            // ads.example serves a name not ending in ".png" as video bytes, which no image decoder reads.
+            AdNetwork.Ads.Add(new AdNetwork.Ad { Id = "521", Type = "img", Picture = "banner521.jpg", Action = "browser", Target = "http://ads.example/p/521" });
+            Open("5521", "521", "101");
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received")));
+            Assert.Equal("failed NetError", ((MainPage)PhoneHost.Page).Events[0]);
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                Assert.DoesNotContain(store.GetDirectoryNames("allyesfolder*"), d => store.FileExists(d + "/521imbanner521.jpg"));
             PhoneHost.Tap("OtherPageButton");
         }
 
@@ -200,7 +246,30 @@ namespace Ads.Tests
         static void Open(string publisher, params string[] ads)
         {
             if (ads.Length > 0) AdNetwork.Publishers[publisher] = ads;
-            PhoneHost.Start(typeof(App), "/MainPage.xaml?key=" + Convert.ToBase64String(Encoding.ASCII.GetBytes(publisher + "|adexample|1|1")));
+            PhoneHost.Start(typeof(App), AdPage(publisher));
+        }
+
+        // The example's page with a key (p|a|c|ct) of this publisher.
+        static string AdPage(string publisher)
+        {
+            return "/MainPage.xaml?key=" + Convert.ToBase64String(Encoding.ASCII.GetBytes(publisher + "|adexample|1|1"));
+        }
+
+        // Opens a second ad page over the shown one and waits until its ad is shown and the next one is loaded.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static WeakReference ShowAdPage(string publisher)
+        {
+            AdNetwork.Publishers[publisher] = new[] { "101" };
+            PhoneHost.Frame.Navigate(new Uri(AdPage(publisher), UriKind.Relative));
+            Assert.True(PhoneHost.PumpUntil(() => Saw("received") && Asked(publisher).Count >= 2));
+            PhoneHost.Pump(1);
+            return new WeakReference(PhoneHost.Page);
+        }
+
+        // Established connections of this process to port 80 (the hosts' stand-ins).
+        static int Connections()
+        {
+            return System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == 80 && c.State == System.Net.NetworkInformation.TcpState.Established);
         }
 
         // The rotation interval the next AdControl takes (AdConstants.showTimeSpan, 30 s on the phone).

@@ -287,6 +287,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				fileInfo.Dispose();
 				return cookierInfo;
 			} else {
+				fileInfo.Dispose();
 				return "";
 			}
 
@@ -470,7 +471,8 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// <param name="stateInfo">A parameter is a request object</param>
 		private void tmr_Tick(Object stateInfo) {
 
-			if (timeOut == false ) {
+			/* Only the first of time out and response ends the request */
+			if (Interlocked.Exchange(ref timeOut, true) == false) {
 				HttpWebRequest request = stateInfo as HttpWebRequest;
 				if (null != request) {
 					request.Abort();
@@ -503,7 +505,10 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// </summary>
 		/// <param name="asyncResult">A parameter is a websit response</param>
 		private void handleAdJsonResponse (IAsyncResult asyncResult) {
-			timeOut = true;
+			/* The request is timed out and aborted, the worker has gone on */
+			if (Interlocked.Exchange(ref timeOut, true)) {
+				return;
+			}
 			HttpWebRequest request = null;
 			HttpWebResponse response = null;
 			Stream receiveStream = null;
@@ -785,7 +790,9 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 
 			if (type.Equals("image")) {
 
-				SaveImageFromStream(state.streamResponse, "allyesfolder" + adInstanceFlag.ToString(), adContentGrid.AdEtity.ad + "im" + AdUtil.SplitString(imageName, "/"));
+				if (!SaveImageFromStream(state.streamResponse, "allyesfolder" + adInstanceFlag.ToString(), adContentGrid.AdEtity.ad + "im" + AdUtil.SplitString(imageName, "/"))) {
+					return false;
+				}
 			} else {
 				if (!SaveVideoFromStream(state.streamResponse, "allyesfolder" + adInstanceFlag.ToString(), adContentGrid.AdEtity.ad + "im" + AdUtil.SplitString(imageName, "/"))) {
 					return false;
@@ -876,13 +883,15 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// <param name="imageStream">A parameter is a stream of image</param>
 		/// <param name="dir">A parameter is a dir of image</param>
 		/// <param name="fileName">A parameter is a file name of image</param>
-		private void SaveImageFromStream(Stream imageStream, string dir, string fileName) {
+		/// <returns>True if save successfully.</returns>
+		private bool SaveImageFromStream(Stream imageStream, string dir, string fileName) {
 
 			if (null == imageStream) {
-				return; 
+				return false; 
 			}
 
 			AutoResetEvent autoResetEvent = new AutoResetEvent(false);
+			bool saved = false;
 
 			/* Open isolatedStorageFile */
 			using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication()) {
@@ -896,22 +905,33 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				}
 				IsolatedStorageFileStream fileStram = file.CreateFile(dir + "//" + fileName);
 				if (null == fileStram) {
-					return;
+					return false;
 				}
 				hostPage.Dispatcher.BeginInvoke(() => {
-					BitmapImage bitmap = new BitmapImage();
-					bitmap.SetSource(imageStream);
-					WriteableBitmap writeableBitmap = new WriteableBitmap(bitmap);
-					writeableBitmap.SaveJpeg(fileStram, writeableBitmap.PixelWidth, writeableBitmap.PixelHeight, 0, 85);
-					bitmap.UriSource = null;
-					fileStram.Close();
-					imageStream.Close();
-					autoResetEvent.Set();
+					try {
+						BitmapImage bitmap = new BitmapImage();
+						bitmap.SetSource(imageStream);
+						WriteableBitmap writeableBitmap = new WriteableBitmap(bitmap);
+						writeableBitmap.SaveJpeg(fileStram, writeableBitmap.PixelWidth, writeableBitmap.PixelHeight, 0, 85);
+						bitmap.UriSource = null;
+						saved = true;
+					} catch (Exception) {
+					} finally {
+						fileStram.Close();
+						imageStream.Close();
+						autoResetEvent.Set();
+					}
 				});
 
 				autoResetEvent.WaitOne();
 				autoResetEvent.Close();
+
+				/* The image can not be decoded, so delete the file and don't buffer it */
+				if (!saved) {
+					file.DeleteFile(dir + "//" + fileName);
+				}
 			}
+			return saved;
 		}
 
 		/// <summary>
@@ -1479,8 +1499,10 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				request = (HttpWebRequest)WebRequest.Create(new Uri(reportedStirng));
 
 				request.Method = "GET";
+				RequestState state = new RequestState();
+				state.request = request;
 				/* Set a start-up asynchronous request model, and set the call back function */
-				IAsyncResult result = request.BeginGetResponse(new AsyncCallback(handleReportResponse), request);
+				IAsyncResult result = request.BeginGetResponse(new AsyncCallback(handleReportResponse), state);
 
 			} catch (WebException) {
 			} catch (Exception) {
