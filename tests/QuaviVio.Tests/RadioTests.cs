@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -112,6 +114,35 @@ namespace QuaviVio.Tests
         {
             Assert.False(new MMSAudioStream().Connect("live.njgb.com", "fm0000", 1755));
             Assert.Contains("refuse fm0000", NjRadio.Log);
+        }
+
+        [Fact]
+        public void AnotherSocketsConnectDoesNotEndAWaitingReceive()
+        {
+            var waiting = new SyncSocket();
+            Assert.True(waiting.EstablishTCPConnection("live.njgb.com", 1755));
+            var receive = Task.Run(() => waiting.Receive(new byte[1024]));
+            Thread.Sleep(300);
+            var other = new SyncSocket();
+            Assert.True(other.EstablishTCPConnection("live.njgb.com", 1755));
+            Assert.False(receive.Wait(500));
+            waiting.Close();
+            other.Close();
+            Assert.Equal(-1, receive.Result);
+        }
+
+        [Fact]
+        public void AReceiveThatTimesOutFailsAndLeavesTheBufferAlone()
+        {
+            var socket = new SyncSocket();
+            Assert.True(socket.EstablishTCPConnection("live.njgb.com", 1755));
+            socket.setTimeout(300);
+            byte[] reply = new byte[1024];
+            Assert.Equal(-1, socket.Receive(reply));
+            socket.Send(new InitCommand(0).toArray());
+            Thread.Sleep(500);
+            Assert.All(reply, b => Assert.Equal(0, b));
+            socket.Close();
         }
 
         [Fact]

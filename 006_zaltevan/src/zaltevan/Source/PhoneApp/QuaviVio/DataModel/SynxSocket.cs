@@ -7,7 +7,7 @@ namespace QuaviVio
 {
     public class SyncSocket
     {
-        static ManualResetEvent done = new ManualResetEvent(false);
+        ManualResetEvent done = new ManualResetEvent(false);
 
         Socket s = null;
         int timeout = -1;
@@ -102,10 +102,15 @@ namespace QuaviVio
                 }
                 catch (Exception)
                 {
-                    size = -1;
+                    return -1;
                 }
 
-                done.WaitOne(timeout);
+                if (!done.WaitOne(timeout))
+                {
+                    // closing ends the pending receive, so it cannot fill the buffer later
+                    s.Close();
+                    done.WaitOne();
+                }
             }
 
             return size;
