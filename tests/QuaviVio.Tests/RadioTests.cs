@@ -146,6 +146,22 @@ namespace QuaviVio.Tests
         }
 
         [Fact]
+        public void WithNoServerTheSocketNeitherConnectsNorSends()
+        {
+            NjRadio.Stop();
+            try
+            {
+                var socket = new SyncSocket();
+                Assert.False(socket.EstablishTCPConnection("live.njgb.com", 1755));
+                Assert.False(socket.Send(new InitCommand(0).toArray()));
+            }
+            finally
+            {
+                NjRadio.Start();
+            }
+        }
+
+        [Fact]
         public void VolumeSetsIconAndIsBackOnTheNextVisitAndStart()
         {
             PhoneHost.Tap("fm1058");

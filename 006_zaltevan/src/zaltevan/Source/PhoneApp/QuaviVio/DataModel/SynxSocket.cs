@@ -14,13 +14,13 @@ namespace QuaviVio
 
         public bool EstablishTCPConnection(String host, int port)
         {
+            SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
             try
             {
                 s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 s.NoDelay = true;
                 s.ReceiveBufferSize = 20 * 1024;
                 s.SendBufferSize = 4 * 1024;
-                SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
                 socketArgs.RemoteEndPoint = new DnsEndPoint(host, port);
                 socketArgs.Completed += delegate(object o, SocketAsyncEventArgs e)
                 {
@@ -35,7 +35,7 @@ namespace QuaviVio
                 return false;
             }
 
-            return done.WaitOne(timeout);
+            return done.WaitOne(timeout) && socketArgs.SocketError == SocketError.Success;
         }
 
         public void setTimeout(int timeout)
@@ -52,9 +52,9 @@ namespace QuaviVio
         {
             if (s != null)
             {
+                SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
                 try
                 {
-                    SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
                     socketArgs.RemoteEndPoint = s.RemoteEndPoint;
                     socketArgs.UserToken = null;
                     socketArgs.Completed += delegate(object o, SocketAsyncEventArgs e)
@@ -70,7 +70,7 @@ namespace QuaviVio
                 {
                     return false;
                 }
-                return done.WaitOne(timeout);
+                return done.WaitOne(timeout) && socketArgs.SocketError == SocketError.Success;
             }
             return false;
         }
