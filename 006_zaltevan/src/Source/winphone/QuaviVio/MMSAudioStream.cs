@@ -27,6 +27,8 @@ namespace QuaviVio
 
         private bool isStop = false;
 
+        private bool isClosed = false;
+
   
         private SyncSocket socket = new SyncSocket();
         public event EventHandler<NetTrafficEventArgs> NetTraffic;
@@ -68,7 +70,7 @@ namespace QuaviVio
 
             lock (this)
             {
-                if (buffer.Count == 0 && !Monitor.Wait(this, timeout))
+                if (buffer.Count == 0 && (!Monitor.Wait(this, timeout) || buffer.Count == 0))
                 {             
                     MediaStreamSample msss = new MediaStreamSample(
                                     description,
@@ -190,6 +192,12 @@ namespace QuaviVio
                             break;
                         case 1:
                             UInt16 cmdID = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 36);
+                            if (cmdID != CMDID)
+                            {
+                                ok = false;
+                                quitLoop = true;
+                                break;
+                            }
                             boardStatus = 2;
                             objOffset = threshold;
                             threshold = objOffset + 8;
@@ -490,7 +498,7 @@ namespace QuaviVio
             }while(!isStop);
             this.socket.setTimeout(timeout);
             this.socket.Close();
-            this.ErrorOccurred("network error!");
+            if (!isClosed) this.ErrorOccurred("network error!");
         }
 
         public void AddSample(object sample)
@@ -511,8 +519,9 @@ namespace QuaviVio
             lock (this)
             {
                 isStop = true;
+                isClosed = true;
+                buffer.Clear();
             }
-            buffer.Clear();
         }
 
         protected override void SeekAsync(long seekToTime)
@@ -539,6 +548,7 @@ namespace QuaviVio
             lock (this)
             {
                 isStop = true;                
+                isClosed = true;
             }
             socket.Close();
         }
