@@ -31,6 +31,7 @@ namespace QuaviVio
                 var imageStream = Application.GetResourceStream(imageUri);
                 var imageSource = new BitmapImage();
                 imageSource.SetSource(imageStream.Stream);
+                imageStream.Stream.Close();
                 button.ImageSource = imageSource;
             }
         }

@@ -120,6 +120,7 @@ namespace QuaviVio
             System.Windows.Resources.StreamResourceInfo sr = Application.GetResourceStream(uriSource);
             BitmapImage bimg = new BitmapImage();
             bimg.SetSource(sr.Stream);
+            sr.Stream.Close();
             imageCover.Source = bimg;
 
             isPlaying = false;
@@ -352,6 +353,7 @@ namespace QuaviVio
             System.Windows.Resources.StreamResourceInfo sr = Application.GetResourceStream(uriSource);
             BitmapImage bimg = new BitmapImage();
             bimg.SetSource(sr.Stream);
+            sr.Stream.Close();
             imageSpeaker.Source = bimg;
         }
 
