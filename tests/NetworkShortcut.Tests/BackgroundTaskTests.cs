@@ -30,6 +30,15 @@ namespace NetworkShortcut.Tests
         }
 
         [Fact]
+        public void TheAgentCompletesOnceItHasRetitledThePinnedTiles()
+        {
+            ShellTile.Create(new System.Uri("/MainPage.xaml?type=Cellular", System.UriKind.Relative), new StandardTileData { Title = "手机网络（开启）" });
+            PhoneHost.SetSetting("cellular", "off");
+            Assert.True(PhoneHost.RunAgent(typeof(App).Assembly, 2));
+            Assert.Equal("手机网络（关闭）", Tile("Cellular").Title);
+        }
+
+        [Fact]
         public void NothingIsRegisteredWhenOffOrWithoutANetworkTile()
         {
             LeaveWith(false, true);

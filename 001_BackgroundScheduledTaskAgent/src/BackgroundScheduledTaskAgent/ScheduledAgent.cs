@@ -79,6 +79,11 @@ namespace BackgroundScheduledTaskAgent
             {
                 NotifyComplete();
             }         
+            else
+            {
+                // 瓷砖的更新已排在 UI 线程上，排在其后通知完成
+                Deployment.Current.Dispatcher.BeginInvoke(delegate() { NotifyComplete(); });
+            }
         }
 
         public void UpdateTile(ShellTile tile, string title)
