@@ -61,6 +61,15 @@ namespace CommonTool
 
         private static void HandleStatInfoResponse(IAsyncResult asyncResult)
         {
+            try
+            {
+                //结束请求并关闭响应，释放连接
+                var httpWebRequest = (HttpWebRequest)asyncResult.AsyncState;
+                httpWebRequest.EndGetResponse(asyncResult).Close();
+            }
+            catch (Exception e)
+            {
+            }
         }
         /// <summary>
         /// submit error info
@@ -93,6 +102,15 @@ namespace CommonTool
 
         private static void HandleSendErrorInfoResponse(IAsyncResult asyncResult)
         {
+            try
+            {
+                //结束请求并关闭响应，释放连接
+                var httpWebRequest = (HttpWebRequest)asyncResult.AsyncState;
+                httpWebRequest.EndGetResponse(asyncResult).Close();
+            }
+            catch (Exception e)
+            {
+            }
         }
 
         private static string FormatUrl(string server,string appId,string additionalInfo)
@@ -100,11 +118,11 @@ namespace CommonTool
             string urlStr = string.Empty;
             try
             {
-                urlStr = server + "?AppId=" + appId + "&DeviceName=" + mDeviceInfo.DeviceName + "&UniqueId=" +
-                         mDeviceInfo.DeviceUniqueId + "&OSVersion=" + mDeviceInfo.OSVersion;
+                urlStr = server + "?AppId=" + HttpUtility.UrlEncode(appId) + "&DeviceName=" + HttpUtility.UrlEncode(mDeviceInfo.DeviceName) + "&UniqueId=" +
+                         HttpUtility.UrlEncode(mDeviceInfo.DeviceUniqueId) + "&OSVersion=" + HttpUtility.UrlEncode(mDeviceInfo.OSVersion);
                 if (!string.IsNullOrEmpty(additionalInfo))
                 {
-                    urlStr = urlStr + "&AdditionalInfo=" + additionalInfo;
+                    urlStr = urlStr + "&AdditionalInfo=" + HttpUtility.UrlEncode(additionalInfo);
                 }           
             }
             catch

@@ -1,3 +1,4 @@
+using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows.Controls;
@@ -35,6 +36,41 @@ namespace NetworkShortcut.Tests
             PhoneHost.Select("X_RecommendListBox", 1);
             Assert.Equal("5b0c2f1e-8d4a-4c6e-9f3b-2a7d1e6c9b84", ((MarketplaceDetailTask)PhoneHost.Launched.Last()).ContentIdentifier);
             Assert.True(PhoneHost.PumpUntil(() => AppService.Stats.Any(r => r.AdditionalInfo == "钢琴" && r.AppId == "10007")));
+        }
+
+        [Fact]
+        public void StatAndErrorReportsArriveWhole()
+        {
+            ServerHost.Start();
+            string error = "WebException: NotFound (Default.aspx?OperationType=CheckUpdate&id=2)\n   at CommonTool.AppRecomment+<>c__DisplayClass1.<GetBindignInfoList>b__0(RecommendAppInfo item)";
+            StatInfo.SendStatInfo("10007", "快捷方式+");
+            StatInfo.SendErrorInfo("10007", error);
+            Assert.True(PhoneHost.PumpUntil(() => AppService.Stats.Any(r => r.AdditionalInfo == "快捷方式+" && r.UniqueId == DeviceInfo.GetDeviceUniqueId())));
+            Assert.True(PhoneHost.PumpUntil(() => AppService.Errors.Any(r => r.AdditionalInfo == error)));
+        }
+
+        // 本机连到 80 端口、已建立的 TCP 连接数
+        private static int Held()
+        {
+            return new[] { "/proc/net/tcp", "/proc/net/tcp6" }.SelectMany(File.ReadLines)
+                .Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries))
+                .Count(p => p.Length > 3 && p[2].EndsWith(":0050") && p[3] == "01");
+        }
+
+        [Fact]
+        public void EachStatAndErrorReportReleasesItsConnection()
+        {
+            ServerHost.Start();
+            int held = Held();
+            for (int i = 0; i < 3; i++)
+            {
+                int stats = AppService.Stats.Count, errors = AppService.Errors.Count;
+                StatInfo.SendStatInfo("10007", "钢琴");
+                StatInfo.SendErrorInfo("10007", "NotFound");
+                Assert.True(PhoneHost.PumpUntil(() => AppService.Stats.Count > stats && AppService.Errors.Count > errors));
+                PhoneHost.Pump(0.3);
+                Assert.True(Held() - held <= 2);
+            }
         }
     }
 }
