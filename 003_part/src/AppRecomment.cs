@@ -113,7 +113,7 @@ namespace CommonTool
 
                 info.RecommendAppInfoList.ForEach(item =>
                                                       {
-                                                          if (item.IsShow && !item.AppName.Equals(AppName))
+                                                          if (item.IsShow && !string.Equals(item.AppName, AppName))
                                                           {
                                                               bindignInfoList.Add(item);
                                                           }

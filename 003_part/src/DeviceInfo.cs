@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Windows;
 using Microsoft.Phone.Info;
 
 namespace CommonTool
@@ -51,7 +53,7 @@ namespace CommonTool
                     mDeviceInfo.ApplicationCurrentMemoryUsage = DeviceStatus.ApplicationCurrentMemoryUsage;
                     mDeviceInfo.ApplicationPeakMemoryUsage = DeviceStatus.ApplicationPeakMemoryUsage;
                     mDeviceInfo.OSVersion = Environment.OSVersion.ToString();
-                    mDeviceInfo.AppVersion = Environment.Version.ToString();
+                    mDeviceInfo.AppVersion = new AssemblyName(Application.Current.GetType().Assembly.FullName).Version.ToString();
                 }
                 catch (Exception e)
                 {
