@@ -71,6 +71,9 @@ namespace MyPhone.Tests
             try
             {
                 PhoneHost.SetSetting("gps", "32.05 118.78");
+                // A second start replaces the first watcher, so Close stops the only one running.
+                PhoneHost.Tap("Low accuracy");
+                Assert.True(PhoneHost.PumpUntil(() => Texts("ContentPanel")[5] == "118.780"));
                 PhoneHost.Tap("High accuracy");
                 Assert.True(PhoneHost.PumpUntil(() => Texts("ContentPanel")[5] == "118.780"));
                 Assert.Equal(new[] { "GPS Ready", "118.780", "32.050" }, Texts("ContentPanel").Skip(3).Where((t, i) => i % 2 == 0));
@@ -81,27 +84,6 @@ namespace MyPhone.Tests
                 PhoneHost.SetSetting("gps", "30 119");
                 PhoneHost.Pump(0.3);
                 Assert.Equal(" ", Texts("ContentPanel")[5]);
-            }
-            finally
-            {
-                PhoneHost.SetSetting("gps", "");
-            }
-        }
-
-        [Fact]
-        public void GpsStartedAgainIsStoppedByClose()
-        {
-            PhoneHost.Start(typeof(App), "/ViewDevice/MyView.xaml?type=gps");
-            try
-            {
-                PhoneHost.SetSetting("gps", "32.05 118.78");
-                PhoneHost.Tap("Low accuracy");
-                Assert.True(PhoneHost.PumpUntil(() => Texts("ContentPanel")[5] == "118.780"));
-                PhoneHost.Tap("High accuracy");
-                PhoneHost.Tap("Close");
-                PhoneHost.SetSetting("gps", "30 119");
-                PhoneHost.Pump(0.3);
-                Assert.Equal(new[] { "GPS Closed", " ", " " }, Texts("ContentPanel").Skip(3).Where((t, i) => i % 2 == 0));
             }
             finally
             {

@@ -1,4 +1,3 @@
-using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows.Controls;
@@ -52,9 +51,8 @@ namespace NetworkShortcut.Tests
         // 本机连到 80 端口、已建立的 TCP 连接数
         private static int Held()
         {
-            return new[] { "/proc/net/tcp", "/proc/net/tcp6" }.SelectMany(File.ReadLines)
-                .Select(l => l.Split(' ', System.StringSplitOptions.RemoveEmptyEntries))
-                .Count(p => p.Length > 3 && p[2].EndsWith(":0050") && p[3] == "01");
+            return System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == 80 && c.State == System.Net.NetworkInformation.TcpState.Established);
         }
 
         [Fact]
