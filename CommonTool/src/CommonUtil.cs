@@ -34,11 +34,11 @@ namespace CommonTool
         /// <returns></returns>
         private static SavedRecommendInfo GetDefaultInfo()
         {
-            var now = new DateTime(2012, 4, 1);
+            var defaultTime = new DateTime(2012, 4, 1);
             var info = new SavedRecommendInfo()
             {
-                LastCheckAppUpdateTimeTicks =now.Ticks,
-                LastCheckRecommendAppUpdateTimeTicks = now.Ticks,
+                LastCheckAppUpdateTimeTicks =defaultTime.Ticks,
+                LastCheckRecommendAppUpdateTimeTicks = defaultTime.Ticks,
                 RecommendAppInfoList = GetDefaultRecommendAppInfoList()
             };
             return info;
@@ -85,13 +85,13 @@ namespace CommonTool
             {
                 if (strArray[0].Contains(ConstantStr.SplitRecommendAppTimeTicks))
                 {
-                    string recommendAppInfo = GetRecommendAppInfo(strArray[0],ConstantStr.SplitRecommendAppTimeTicks);
-                    long.TryParse(recommendAppInfo,out info.LastCheckRecommendAppUpdateTimeTicks);
+                    string timeTicksStr = GetRecommendAppInfo(strArray[0],ConstantStr.SplitRecommendAppTimeTicks);
+                    long.TryParse(timeTicksStr,out info.LastCheckRecommendAppUpdateTimeTicks);
                 }
                 if (strArray.Length >1)
                 {
-                    string recommendJsonStr = GetRecommendAppInfo(strArray[1], ConstantStr.SplitRecommendAppList);
-                    FillRecommendAppInfo(info.RecommendAppInfoList, recommendJsonStr);
+                    string recommendListStr = GetRecommendAppInfo(strArray[1], ConstantStr.SplitRecommendAppList);
+                    FillRecommendAppInfo(info.RecommendAppInfoList, recommendListStr);
                 }
             }
 
@@ -128,9 +128,9 @@ namespace CommonTool
             return str;
         }
 
-        internal static void FillRecommendAppInfo(List<RecommendAppInfo> appInfoList, string jsonStr)
+        internal static void FillRecommendAppInfo(List<RecommendAppInfo> appInfoList, string appInfoListStr)
         {
-            var appInfoArray = jsonStr.Split(new string[] { "AppInfo:" }, StringSplitOptions.RemoveEmptyEntries);
+            var appInfoArray = appInfoListStr.Split(new string[] { "AppInfo:" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var appInfoStr in appInfoArray)
             {
                 UpdateRecommendAppInfoList(appInfoList, appInfoStr);
