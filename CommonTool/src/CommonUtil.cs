@@ -80,7 +80,7 @@ namespace CommonTool
             var info = new SavedRecommendInfo();
 
             info.RecommendAppInfoList = new List<RecommendAppInfo>();
-            string[] strArray = value.Split(new string[] { ConstantStr.SplitTril }, StringSplitOptions.RemoveEmptyEntries);
+            string[] strArray = value.Split(new string[] { ConstantStr.SplitTimeAndApp }, StringSplitOptions.RemoveEmptyEntries);
             if (strArray.Length > 0)
             {
                 if (strArray[0].Contains(ConstantStr.SplitRecommendAppTimeTicks))
@@ -100,7 +100,7 @@ namespace CommonTool
 
         private static string ConverterUpdateInfoToStr(SavedRecommendInfo info)
         {
-            string valueStr = ConstantStr.SplitRecommendAppTimeTicks + info.LastCheckRecommendAppUpdateTimeTicks + ConstantStr.SplitTril;
+            string valueStr = ConstantStr.SplitRecommendAppTimeTicks + info.LastCheckRecommendAppUpdateTimeTicks + ConstantStr.SplitTimeAndApp;
             if (null == info.RecommendAppInfoList || info.RecommendAppInfoList.Count == 0)
             {
                 info.RecommendAppInfoList = GetDefaultRecommendAppInfoList();

@@ -4,7 +4,7 @@ namespace CommonTool
     {
         public static readonly string SettingsInfo_All = "SettingsInfo_All";
         public static readonly string CheckAppUpdateInfo = "http://appservice.example/AppUpdateInfo/Default.aspx";
-        public static readonly string SplitTril = "|TimeAndAppSplit|";
+        public static readonly string SplitTimeAndApp = "|TimeAndAppSplit|";
         public static readonly string SplitRecommendAppTimeTicks = "LastCheckRecommendAppUpdateTimeTicks=";
         public static readonly string SplitRecommendAppList = "RecommendAppInfoList=";
 
