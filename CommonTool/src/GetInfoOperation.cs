@@ -23,10 +23,10 @@ namespace CommonTool
             var builder = new UriBuilder(url);
             var httpWebRequest = (HttpWebRequest)WebRequest.Create(builder.Uri);
 
-            httpWebRequest.BeginGetResponse(new AsyncCallback(HandleForecastResponse), httpWebRequest);
+            httpWebRequest.BeginGetResponse(new AsyncCallback(HandleGetInfoResponse), httpWebRequest);
         }
 
-        private void HandleForecastResponse(IAsyncResult asyncResult)
+        private void HandleGetInfoResponse(IAsyncResult asyncResult)
         {
             string json = string.Empty;
             var httpWebRequest = (HttpWebRequest)asyncResult.AsyncState;
