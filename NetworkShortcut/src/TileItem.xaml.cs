@@ -56,7 +56,6 @@ namespace NetworkShortcut
 
         internal void ResetTitle(bool isEnabled)
         {
-            string title = CommonUtil.GetTitleString(this.TileType);
             this.X_Title.Text = CommonUtil.FormatTileTitle(TileType, isEnabled);
         }
 
