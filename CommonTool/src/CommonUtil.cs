@@ -34,11 +34,11 @@ namespace CommonTool
         /// <returns></returns>
         private static SavedRecommendInfo GetDefaultInfo()
         {
-            var now = new DateTime(2012, 4, 1);
+            var defaultTime = new DateTime(2012, 4, 1);
             var info = new SavedRecommendInfo()
             {
-                LastCheckAppUpdateTimeTicks =now.Ticks,
-                LastCheckRecommendAppUpdateTimeTicks = now.Ticks,
+                LastCheckAppUpdateTimeTicks =defaultTime.Ticks,
+                LastCheckRecommendAppUpdateTimeTicks = defaultTime.Ticks,
                 RecommendAppInfoList = GetDefaultRecommendAppInfoList()
             };
             return info;
@@ -80,18 +80,18 @@ namespace CommonTool
             var info = new SavedRecommendInfo();
 
             info.RecommendAppInfoList = new List<RecommendAppInfo>();
-            string[] strArray = value.Split(new string[] { ConstantStr.SplitTril }, StringSplitOptions.RemoveEmptyEntries);
+            string[] strArray = value.Split(new string[] { ConstantStr.SplitTimeAndApp }, StringSplitOptions.RemoveEmptyEntries);
             if (strArray.Length > 0)
             {
                 if (strArray[0].Contains(ConstantStr.SplitRecommendAppTimeTicks))
                 {
-                    string recommendAppInfo = GetRecommendAppInfo(strArray[0],ConstantStr.SplitRecommendAppTimeTicks);
-                    long.TryParse(recommendAppInfo,out info.LastCheckRecommendAppUpdateTimeTicks);
+                    string timeTicksStr = GetRecommendAppInfo(strArray[0],ConstantStr.SplitRecommendAppTimeTicks);
+                    long.TryParse(timeTicksStr,out info.LastCheckRecommendAppUpdateTimeTicks);
                 }
                 if (strArray.Length >1)
                 {
-                    string recommendJsonStr = GetRecommendAppInfo(strArray[1], ConstantStr.SplitRecommendAppList);
-                    FillRecommendAppInfo(info.RecommendAppInfoList, recommendJsonStr);
+                    string recommendListStr = GetRecommendAppInfo(strArray[1], ConstantStr.SplitRecommendAppList);
+                    FillRecommendAppInfo(info.RecommendAppInfoList, recommendListStr);
                 }
             }
 
@@ -100,7 +100,7 @@ namespace CommonTool
 
         private static string ConverterUpdateInfoToStr(SavedRecommendInfo info)
         {
-            string valueStr = ConstantStr.SplitRecommendAppTimeTicks + info.LastCheckRecommendAppUpdateTimeTicks + ConstantStr.SplitTril;
+            string valueStr = ConstantStr.SplitRecommendAppTimeTicks + info.LastCheckRecommendAppUpdateTimeTicks + ConstantStr.SplitTimeAndApp;
             if (null == info.RecommendAppInfoList || info.RecommendAppInfoList.Count == 0)
             {
                 info.RecommendAppInfoList = GetDefaultRecommendAppInfoList();
@@ -128,9 +128,9 @@ namespace CommonTool
             return str;
         }
 
-        internal static void FillRecommendAppInfo(List<RecommendAppInfo> appInfoList, string jsonStr)
+        internal static void FillRecommendAppInfo(List<RecommendAppInfo> appInfoList, string appInfoListStr)
         {
-            var appInfoArray = jsonStr.Split(new string[] { "AppInfo:" }, StringSplitOptions.RemoveEmptyEntries);
+            var appInfoArray = appInfoListStr.Split(new string[] { "AppInfo:" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var appInfoStr in appInfoArray)
             {
                 UpdateRecommendAppInfoList(appInfoList, appInfoStr);
