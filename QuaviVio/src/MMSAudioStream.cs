@@ -323,7 +323,7 @@ namespace QuaviVio
                 ){     
                     this.NetTrafficChange(0, "Init OK.");
                     byte[] packt1 = null;
-                    if (this.socket.Send(new TestCommand(1).toArray()) && this.isResponseOK(ReceiveCMD(21)))
+                    if (this.socket.Send(new ReqFunnelInfoCommand(1).toArray()) && this.isResponseOK(ReceiveCMD(21)))
                     {
                         this.NetTrafficChange(0, "Test Bandwith OK.");
                         if (this.socket.Send(new ReqFunnelCommand(2).toArray()) && this.isResponseOK(ReceiveCMD(2)))

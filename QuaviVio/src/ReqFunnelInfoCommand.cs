@@ -1,8 +1,8 @@
 namespace QuaviVio
 {
-    public class TestCommand : MMSCommand
+    public class ReqFunnelInfoCommand : MMSCommand
     {
-        public TestCommand(uint seq)
+        public ReqFunnelInfoCommand(uint seq)
             : base(24, seq)
         {
             byte[] prefix =  {(byte)0xF1, 
