@@ -44,9 +44,9 @@ namespace QuaviVio
 
         protected override void OpenMediaAsync()
         {
-            Dictionary<MediaStreamAttributeKeys, string> sad = new Dictionary<MediaStreamAttributeKeys, string>();
-            sad[MediaStreamAttributeKeys.CodecPrivateData] = codecPrivateData;
-            description = new MediaStreamDescription(MediaStreamType.Audio, sad);
+            Dictionary<MediaStreamAttributeKeys, string> streamAttributes = new Dictionary<MediaStreamAttributeKeys, string>();
+            streamAttributes[MediaStreamAttributeKeys.CodecPrivateData] = codecPrivateData;
+            description = new MediaStreamDescription(MediaStreamType.Audio, streamAttributes);
 
             List<MediaStreamDescription> availableStreams = new List<MediaStreamDescription>();
             availableStreams.Add(description);
@@ -72,7 +72,7 @@ namespace QuaviVio
             {
                 if (buffer.Count == 0 && (!Monitor.Wait(this, timeout) || buffer.Count == 0))
                 {             
-                    MediaStreamSample msss = new MediaStreamSample(
+                    MediaStreamSample endSample = new MediaStreamSample(
                                     description,
                                     new MemoryStream(),
                                     0,
@@ -80,7 +80,7 @@ namespace QuaviVio
                                     0,
                                     empty
                                     );
-                    ReportGetSampleCompleted(msss);
+                    ReportGetSampleCompleted(endSample);
                     socket.Close();
                     return;
                 }
@@ -88,12 +88,12 @@ namespace QuaviVio
                 sample = buffer.Dequeue();
             }
             
-            long startTimeTemp;
+            long sampleTime;
 		    if(startTime == 0){
-			    startTimeTemp = startTime;
+			    sampleTime = startTime;
 			    startTime = sample.getTime();
 		    }else{
-			    startTimeTemp = sample.getTime()- startTime;
+			    sampleTime = sample.getTime()- startTime;
 		    }
             
             MediaStreamSample mss = new MediaStreamSample(
@@ -101,7 +101,7 @@ namespace QuaviVio
                 sample.getMediaData(),
                 0,
                 sample.getMediaData().Length,
-                startTimeTemp,
+                sampleTime,
                 empty
                 );
   
@@ -130,7 +130,7 @@ namespace QuaviVio
             int asfHeaderPackageLen = data.Length;
             int offset = 56;
             UInt16 currentObjLen;
-            MemoryStream akk = new MemoryStream();
+            MemoryStream headerData = new MemoryStream();
 
             if (asfHeaderPackageLen < 56) return null;
             asfHeaderPackageLen -= 56;
@@ -142,17 +142,17 @@ namespace QuaviVio
                     currentObjLen = BitConverter.ToUInt16(data, offset + 6);
                     asfHeaderPackageLen -= currentObjLen;
                     if (asfHeaderPackageLen < 0) return null;
-                    akk.Write(data, offset + 8, currentObjLen - 8);
+                    headerData.Write(data, offset + 8, currentObjLen - 8);
                     offset += currentObjLen;
                 } while (asfHeaderPackageLen > 0);
             }else return null;
       
-            byte[] res = akk.ToArray();
-            akk.Close();
+            byte[] res = headerData.ToArray();
+            headerData.Close();
             return res;
         }
 
-        public byte[] ReceiveCMDD(UInt16 CMDID)
+        public byte[] ReceiveCMDAndData(UInt16 CMDID)
         {
             bool ok = true;
 
@@ -166,7 +166,7 @@ namespace QuaviVio
             int objOffset = 0;
             int dataCount = 0;
             bool quitLoop = false;
-            byte boardStatus = 0;
+            byte parseState = 0;
             while (threshold > count)
             {
                 recvData = new byte[20480];
@@ -184,11 +184,11 @@ namespace QuaviVio
                 count += dataCount;
                 while (count >= threshold)
                 {
-                    switch (boardStatus)
+                    switch (parseState)
                     {
                         case 0:
                             threshold = objOffset + (int)BitConverter.ToUInt32(accumulator.ToArray(), objOffset + 8) + 16;
-                            boardStatus = 1;
+                            parseState = 1;
                             break;
                         case 1:
                             UInt16 cmdID = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 36);
@@ -198,7 +198,7 @@ namespace QuaviVio
                                 quitLoop = true;
                                 break;
                             }
-                            boardStatus = 2;
+                            parseState = 2;
                             objOffset = threshold;
                             threshold = objOffset + 8;
                             break;
@@ -208,7 +208,7 @@ namespace QuaviVio
                             {
                                 objOffset = threshold;
                                 threshold = objOffset + 8;
-                                boardStatus = 2;
+                                parseState = 2;
                             }
                             else
                             {
@@ -218,7 +218,7 @@ namespace QuaviVio
                         case 2:
                             UInt16 objLen = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 6);
                             threshold = objOffset + objLen;
-                            boardStatus = 3;
+                            parseState = 3;
                             break;
                     }
                     if (quitLoop)
@@ -252,7 +252,7 @@ namespace QuaviVio
             int objOffset = 0;
             int dataCount = 0;
             bool quitLoop = false;
-            byte boardStatus = 0;
+            byte parseState = 0;
             while (threshold > count)
             {
                 recvData = new byte[10240];
@@ -270,11 +270,11 @@ namespace QuaviVio
                 count += dataCount;
                 while (count >= threshold)
                 {
-                    switch (boardStatus)
+                    switch (parseState)
                     {
                         case 0:
                             threshold = objOffset + (int)BitConverter.ToUInt32(accumulator.ToArray(), objOffset + 8) + 16;
-                            boardStatus = 1;
+                            parseState = 1;
                             break;
                         case 1:
                             UInt16 cmdID = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 36);
@@ -284,7 +284,7 @@ namespace QuaviVio
                             }
                             else
                             {
-                                boardStatus = 0;
+                                parseState = 0;
                                 objOffset = threshold;
                                 threshold = objOffset + 12;
                             }
@@ -322,7 +322,7 @@ namespace QuaviVio
                     this.isResponseOK(this.ReceiveCMD(1))
                 ){     
                     this.NetTrafficChange(0, "Init OK.");
-                    byte[] packt1 = null;
+                    byte[] response = null;
                     if (this.socket.Send(new ReqFunnelInfoCommand(1).toArray()) && this.isResponseOK(ReceiveCMD(21)))
                     {
                         this.NetTrafficChange(0, "Test Bandwith OK.");
@@ -331,16 +331,16 @@ namespace QuaviVio
                             this.NetTrafficChange(0, "Request Funnel OK.");
                             if (this.socket.Send(new ReqMediaNameCommand(3, mediaName).toArray()))
                             {
-                                packt1 = ReceiveCMD(6);
-                                if (this.isResponseOK(packt1))
+                                response = ReceiveCMD(6);
+                                if (this.isResponseOK(response))
                                 {
                                     this.NetTrafficChange(0, "Request Media OK.");
                                     if (this.socket.Send(new ReqASFHeaderCommand(4).toArray()))
                                     {
-                                        packt1 = ReceiveCMDD(17);
-                                        if (this.isResponseOK(packt1))
+                                        response = ReceiveCMDAndData(17);
+                                        if (this.isResponseOK(response))
                                         {
-                                            byte[] trimPackage = trimToAsfHeaderData(packt1);
+                                            byte[] trimPackage = trimToAsfHeaderData(response);
                                             if(trimPackage != null){
                                                 ASFHeader asfHeader = new ASFHeader(trimPackage);
                                                 if (asfHeader.getCodecPrivateData() != null)
@@ -402,7 +402,7 @@ namespace QuaviVio
                 int objOffset = 0;
                 int dataCount = 0;
                 bool quitLoop = false;
-                byte boardStatus = 0;
+                byte parseState = 0;
                 while (threshold > count)
                 {
                     recvData = new byte[20480];
@@ -418,18 +418,18 @@ namespace QuaviVio
                     count += dataCount;
                     while (count >= threshold)
                     {
-                        switch (boardStatus)
+                        switch (parseState)
                         {
                             case 0:
                                 if (isCMD(accumulator.ToArray(), objOffset))
                                 {
                                     threshold = objOffset + (int)BitConverter.ToUInt32(accumulator.ToArray(), objOffset + 8) + 16;
-                                    boardStatus = 1;
+                                    parseState = 1;
                                 }
                                 else
                                 {
                                     threshold = objOffset + BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 6);
-                                    boardStatus = 3;
+                                    parseState = 3;
                                 }
                                 break;
                             case 1:
@@ -451,7 +451,7 @@ namespace QuaviVio
                                 {
                                     objOffset = threshold;
                                     threshold = objOffset + 12;
-                                    boardStatus = 0;
+                                    parseState = 0;
                                 }
                                 else
                                 {
@@ -467,17 +467,17 @@ namespace QuaviVio
                             case 3:
                                 MemoryStream data = new MemoryStream();
                                 data.Write(accumulator.ToArray(), objOffset + 8, BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 6) - 8);
-                                AudioSample mis = new AudioSample(data.ToArray());
-                                if (mis.getMediaData() != null)
+                                AudioSample sample = new AudioSample(data.ToArray());
+                                if (sample.getMediaData() != null)
                                 {
-                                    AddSample(mis);
+                                    AddSample(sample);
                                 }
 
                                 if (count > threshold)
                                 {
                                     objOffset = threshold;
                                     threshold = objOffset + 12;
-                                    boardStatus = 0;
+                                    parseState = 0;
                                 }
                                 else
                                 {
