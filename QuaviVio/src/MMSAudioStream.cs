@@ -166,7 +166,7 @@ namespace QuaviVio
             int objOffset = 0;
             int dataCount = 0;
             bool quitLoop = false;
-            byte parseState = 0;
+            byte parseState = GET_CMD_LEN;
             while (threshold > count)
             {
                 recvData = new byte[20480];
@@ -186,11 +186,11 @@ namespace QuaviVio
                 {
                     switch (parseState)
                     {
-                        case 0:
+                        case GET_CMD_LEN:
                             threshold = objOffset + (int)BitConverter.ToUInt32(accumulator.ToArray(), objOffset + 8) + 16;
-                            parseState = 1;
+                            parseState = JUDGE_CMD;
                             break;
-                        case 1:
+                        case JUDGE_CMD:
                             UInt16 cmdID = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 36);
                             if (cmdID != CMDID)
                             {
@@ -198,27 +198,27 @@ namespace QuaviVio
                                 quitLoop = true;
                                 break;
                             }
-                            parseState = 2;
+                            parseState = GET_DATA_LEN;
                             objOffset = threshold;
                             threshold = objOffset + 8;
                             break;
-                        case 3:
+                        case JUDGE_DATA:
                             byte objType = accumulator.ToArray()[objOffset + 5];
                             if (objType != 0x0C && objType != 0x08)
                             {
                                 objOffset = threshold;
                                 threshold = objOffset + 8;
-                                parseState = 2;
+                                parseState = GET_DATA_LEN;
                             }
                             else
                             {
                                 quitLoop = true;
                             }
                             break;
-                        case 2:
+                        case GET_DATA_LEN:
                             UInt16 objLen = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 6);
                             threshold = objOffset + objLen;
-                            parseState = 3;
+                            parseState = JUDGE_DATA;
                             break;
                     }
                     if (quitLoop)
@@ -252,7 +252,7 @@ namespace QuaviVio
             int objOffset = 0;
             int dataCount = 0;
             bool quitLoop = false;
-            byte parseState = 0;
+            byte parseState = GET_CMD_LEN;
             while (threshold > count)
             {
                 recvData = new byte[10240];
@@ -272,11 +272,11 @@ namespace QuaviVio
                 {
                     switch (parseState)
                     {
-                        case 0:
+                        case GET_CMD_LEN:
                             threshold = objOffset + (int)BitConverter.ToUInt32(accumulator.ToArray(), objOffset + 8) + 16;
-                            parseState = 1;
+                            parseState = JUDGE_CMD;
                             break;
-                        case 1:
+                        case JUDGE_CMD:
                             UInt16 cmdID = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 36);
                             if (cmdID == CMDID && threshold == count)
                             {
@@ -284,7 +284,7 @@ namespace QuaviVio
                             }
                             else
                             {
-                                parseState = 0;
+                                parseState = GET_CMD_LEN;
                                 objOffset = threshold;
                                 threshold = objOffset + 12;
                             }
@@ -402,7 +402,7 @@ namespace QuaviVio
                 int objOffset = 0;
                 int dataCount = 0;
                 bool quitLoop = false;
-                byte parseState = 0;
+                byte parseState = GET_CMD_LEN;
                 while (threshold > count)
                 {
                     recvData = new byte[20480];
@@ -420,19 +420,19 @@ namespace QuaviVio
                     {
                         switch (parseState)
                         {
-                            case 0:
+                            case GET_CMD_LEN:
                                 if (isCMD(accumulator.ToArray(), objOffset))
                                 {
                                     threshold = objOffset + (int)BitConverter.ToUInt32(accumulator.ToArray(), objOffset + 8) + 16;
-                                    parseState = 1;
+                                    parseState = JUDGE_CMD;
                                 }
                                 else
                                 {
                                     threshold = objOffset + BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 6);
-                                    parseState = 3;
+                                    parseState = JUDGE_DATA;
                                 }
                                 break;
-                            case 1:
+                            case JUDGE_CMD:
                                 UInt16 cmdID = BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 36);
                                 switch(cmdID){
                                     case 5:
@@ -451,7 +451,7 @@ namespace QuaviVio
                                 {
                                     objOffset = threshold;
                                     threshold = objOffset + 12;
-                                    parseState = 0;
+                                    parseState = GET_CMD_LEN;
                                 }
                                 else
                                 {
@@ -464,7 +464,7 @@ namespace QuaviVio
                                     quitLoop = true;
                                 }
                                 break;
-                            case 3:
+                            case JUDGE_DATA:
                                 MemoryStream data = new MemoryStream();
                                 data.Write(accumulator.ToArray(), objOffset + 8, BitConverter.ToUInt16(accumulator.ToArray(), objOffset + 6) - 8);
                                 AudioSample sample = new AudioSample(data.ToArray());
@@ -477,7 +477,7 @@ namespace QuaviVio
                                 {
                                     objOffset = threshold;
                                     threshold = objOffset + 12;
-                                    parseState = 0;
+                                    parseState = GET_CMD_LEN;
                                 }
                                 else
                                 {
