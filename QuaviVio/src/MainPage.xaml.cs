@@ -47,7 +47,6 @@ namespace QuaviVio
             if (sender is ImageButton)
             {
                 var radioId = (sender as ImageButton).Content as String;
-                var app = PhoneApplicationService.Current;
                 (Application.Current as App).RadioID = radioId;
                 NavigationService.Navigate(new Uri("/Radio.xaml", UriKind.Relative));
             }

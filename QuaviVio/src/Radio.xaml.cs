@@ -247,7 +247,7 @@ namespace QuaviVio
                         if (code == "A00006") // 说明接受到了节目表
                         {
                             JEnumerable<JToken> children = o["data"].Children();
-                            string today = DateTime.Now.ToShortDateString().ToString();
+                            string today = DateTime.Now.ToShortDateString();
                             foreach (var item in children)
                             {
                                 string beg = today + " " + item["begintime"];

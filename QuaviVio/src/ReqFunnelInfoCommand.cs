@@ -5,11 +5,9 @@ namespace QuaviVio
         public ReqFunnelInfoCommand(uint seq)
             : base(24, seq)
         {
-            byte[] prefix =  {(byte)0xF1, 
-				(byte)0xF0, (byte)0xF0, (byte)0xF0, 
-				(byte)0x0B, (byte)0x00, (byte)0x04, (byte)0x00};
-
-            this.prefix = prefix;
+            prefix = new byte[] {0xF1, 
+				0xF0, 0xF0, 0xF0, 
+				0x0B, 0x00, 0x04, 0x00};
         }
     }
 }
