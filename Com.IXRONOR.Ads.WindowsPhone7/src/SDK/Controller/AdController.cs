@@ -35,7 +35,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
         //广告在我应用窗体中的spark属性，呈现的容器
         Microsoft.Phone.Controls.PhoneApplicationPage hostPage = null;
         Com.IXRONOR.Ads.WindowsPhone7.SDK.Model.Advertising  advertisement = null;
-        Com.IXRONOR.Ads.WindowsPhone7.SDK.View.AdControl adCylaZaModBannerGrid = null;
+        Com.IXRONOR.Ads.WindowsPhone7.SDK.View.AdControl adAllYesModBannerGrid = null;
         DispatcherTimer showAdTimer = null;
         Grid currentGrid = null;
         Grid oldGrid = null;
@@ -55,14 +55,14 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
         /// <summary>
         /// /////////////定义一个外部调用程序
         /// </summary>
-        /// <param name="adCylaZaModBannerGrid"></param>
+        /// <param name="adAllYesModBannerGrid"></param>
         /// <param name="hostPage"></param>
-        public AdController(Com.IXRONOR.Ads.WindowsPhone7.SDK.View.AdControl  adCylaZaModBannerGrid, Microsoft.Phone.Controls.PhoneApplicationPage hostPage)
+        public AdController(Com.IXRONOR.Ads.WindowsPhone7.SDK.View.AdControl  adAllYesModBannerGrid, Microsoft.Phone.Controls.PhoneApplicationPage hostPage)
         {
-            this.adCylaZaModBannerGrid = adCylaZaModBannerGrid;
+            this.adAllYesModBannerGrid = adAllYesModBannerGrid;
             this.hostPage = hostPage;
-            this.adCylaZaModBannerGrid.MouseLeftButtonDown += new MouseButtonEventHandler(JumpEventHandler);
-            this.adCylaZaModBannerGrid.Loaded += new RoutedEventHandler(adGridLoaded);
+            this.adAllYesModBannerGrid.MouseLeftButtonDown += new MouseButtonEventHandler(JumpEventHandler);
+            this.adAllYesModBannerGrid.Loaded += new RoutedEventHandler(adGridLoaded);
             PhoneApplicationService.Current.Deactivated += new EventHandler<DeactivatedEventArgs>(Application_Deactivated);
         }
 
@@ -263,7 +263,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                     }
 
                     oldGrid.Children.Clear();
-                    adCylaZaModBannerGrid.Children.Remove(oldGrid);
+                    adAllYesModBannerGrid.Children.Remove(oldGrid);
                     GridStatusReset(oldGrid);
                     oldGrid = currentGrid;
                 }
@@ -285,7 +285,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
             {
                 StopShowAdTimer();
             }
-            if (!advertisement.isSetHide && adCylaZaModBannerGrid.Visibility == Visibility.Collapsed && !advertisement.firstShow)
+            if (!advertisement.isSetHide && adAllYesModBannerGrid.Visibility == Visibility.Collapsed && !advertisement.firstShow)
             {
                 StartShowAdTimer();
                 return;
@@ -296,7 +296,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                 advertisement.HasAd = false;
                 currentGrid = advertisement.SwapBuffer();
                 currentGrid.Visibility = Visibility.Collapsed;
-                adCylaZaModBannerGrid.Children.Add(currentGrid);
+                adAllYesModBannerGrid.Children.Add(currentGrid);
 
                 //视频广告的展示
                 if ((currentGrid as AdContentGrid).AdEtity.t.Equals("video"))
@@ -314,7 +314,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                             }
                         }
                         oldGrid.Children.Clear();
-                        adCylaZaModBannerGrid.Children.Remove(oldGrid);
+                        adAllYesModBannerGrid.Children.Remove(oldGrid);
                     }
                     oldGrid = currentGrid;
 
@@ -330,17 +330,17 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                         pop.Show(advertisement.VideoAdPanl);
                         popContent = advertisement.VideoAdPanl;
                         advertisement.VideoAdPanl = null;
-                        adCylaZaModBannerGrid.Visibility = Visibility.Visible;
+                        adAllYesModBannerGrid.Visibility = Visibility.Visible;
                     }
                     else
                     {
-                        adCylaZaModBannerGrid.Visibility = Visibility.Collapsed;
+                        adAllYesModBannerGrid.Visibility = Visibility.Collapsed;
                         PopupCotainer pop = new PopupCotainer(hostPage, currentGrid);
                         pop.DismissScreenEvent += pop_DismissScreenEvent;
                         pop.Show(advertisement.VideoAdPanl);
                         popContent = advertisement.VideoAdPanl;
                         advertisement.VideoAdPanl = null;
-                        adCylaZaModBannerGrid.Visibility = Visibility.Visible;
+                        adAllYesModBannerGrid.Visibility = Visibility.Visible;
                     }
                     //相当之重要 必须加入此方法  否则则为 两次广告 同时播出
                     StartShowAdTimer();
@@ -354,7 +354,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                     {
                         System.Diagnostics.Debug.WriteLine("---------IXRONORLog--------展示广告");
                         currentGrid.Visibility = Visibility.Visible;
-                        adCylaZaModBannerGrid.Visibility = Visibility.Visible;
+                        adAllYesModBannerGrid.Visibility = Visibility.Visible;
                         if (null != (currentGrid as AdContentGrid).AdText)
                         {
                             (currentGrid as AdContentGrid).AdText.AdTextSlideStart();
@@ -366,7 +366,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                                 (oldGrid as AdContentGrid).AdText.AdTextSlidePase();
                             }
                         }             
-                        AdAnimationPlayer ay = new AdAnimationPlayer(adCylaZaModBannerGrid, currentGrid, oldGrid);
+                        AdAnimationPlayer ay = new AdAnimationPlayer(adAllYesModBannerGrid, currentGrid, oldGrid);
                         ay.AyAnimationComplete += AyAnimationComplete;
                         ay.Play(); 
                         
@@ -376,7 +376,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
                         oldGrid = currentGrid;
                         firstShow = false;
                         currentGrid.Visibility = Visibility.Visible;
-                        adCylaZaModBannerGrid.Visibility = Visibility.Visible;
+                        adAllYesModBannerGrid.Visibility = Visibility.Visible;
                         if (null != (currentGrid as AdContentGrid).AdText)
                         {
                             (currentGrid as AdContentGrid).AdText.AdTextSlideStart();
@@ -472,7 +472,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
   
         private void AdvertisementHideViewHandler()
         {
-            adCylaZaModBannerGrid.Visibility = Visibility.Collapsed;
+            adAllYesModBannerGrid.Visibility = Visibility.Collapsed;
             advertisement.isSetHide = true;
         }
 
@@ -496,13 +496,13 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Controller
         /// </summary>
         ~AdController()
         {
-            if (null != adCylaZaModBannerGrid)
+            if (null != adAllYesModBannerGrid)
             {
                 this.hostPage.Dispatcher.BeginInvoke(()
                  =>
                 {
-                    adCylaZaModBannerGrid.MouseLeftButtonDown -= JumpEventHandler;
-                    adCylaZaModBannerGrid.Loaded -= adGridLoaded;
+                    adAllYesModBannerGrid.MouseLeftButtonDown -= JumpEventHandler;
+                    adAllYesModBannerGrid.Loaded -= adGridLoaded;
                 });
             }
             PhoneApplicationService.Current.Deactivated -= Application_Deactivated;
