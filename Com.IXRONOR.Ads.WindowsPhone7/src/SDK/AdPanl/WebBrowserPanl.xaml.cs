@@ -20,15 +20,15 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
     {
         Uri baseUri = null;
         Storyboard story = null;
-        bool flag = false;
+        bool menuOpened = false;
 
         public WebBrowserPanl()
         {
             InitializeComponent();
-            forward.Click += new RoutedEventHandler(button2_Click);
-            next.Click += new RoutedEventHandler(button1_Click);
+            forward.Click += new RoutedEventHandler(ForwardButtonClickHandler);
+            next.Click += new RoutedEventHandler(BackButtonClickHandler);
             go.Click += new RoutedEventHandler(GoButtonClickHandler);
-            reload.Click += new RoutedEventHandler(button3_Click);
+            reload.Click += new RoutedEventHandler(ReloadButtonClickHandler);
             this.Loaded += new RoutedEventHandler(WebPageLoadHandler);
             this.Unloaded += new RoutedEventHandler(WebPageUNLoadHandler);
             webBrowser1.Navigating += new EventHandler<NavigatingEventArgs>(Browser_Navigating);
@@ -81,7 +81,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
             webBrowser.Show();
         }
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void BackButtonClickHandler(object sender, RoutedEventArgs e)
         {
           
             try
@@ -95,7 +95,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
 
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void ForwardButtonClickHandler(object sender, RoutedEventArgs e)
         {
            
             
@@ -110,7 +110,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
             }
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void ReloadButtonClickHandler(object sender, RoutedEventArgs e)
         {
           
             try
@@ -145,20 +145,20 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
             {
 
                 story = new Storyboard();
-                DoubleAnimation do1 = new DoubleAnimation();
+                DoubleAnimation menuAnimation = new DoubleAnimation();
 
 
                 menuGrid.Projection = new PlaneProjection();
                 story.Completed += new EventHandler(sb_Completed);
 
-                do1.Duration = TimeSpan.FromSeconds(0.5);
-                do1.To = 0;
-                do1.From = -20;
+                menuAnimation.Duration = TimeSpan.FromSeconds(0.5);
+                menuAnimation.To = 0;
+                menuAnimation.From = -20;
 
 
-                Storyboard.SetTarget(do1, menuGrid.Projection);
-                Storyboard.SetTargetProperty(do1, new PropertyPath("(PlaneProjection.LocalOffsetY)"));
-                story.Children.Add(do1);
+                Storyboard.SetTarget(menuAnimation, menuGrid.Projection);
+                Storyboard.SetTargetProperty(menuAnimation, new PropertyPath("(PlaneProjection.LocalOffsetY)"));
+                story.Children.Add(menuAnimation);
 
                 if (!LayoutRoot.Resources.Contains("2345"))
                 {
@@ -186,19 +186,19 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
             {
 
                 story = new Storyboard();
-                DoubleAnimation do1 = new DoubleAnimation();
+                DoubleAnimation menuAnimation = new DoubleAnimation();
 
                 menuGrid.Projection = new PlaneProjection();
                 story.Completed += new EventHandler(sb_Completed);
-                do1.Duration = TimeSpan.FromSeconds(0.5);
+                menuAnimation.Duration = TimeSpan.FromSeconds(0.5);
 
-                do1.To = -20;
-                do1.From = 0;
+                menuAnimation.To = -20;
+                menuAnimation.From = 0;
 
 
-                Storyboard.SetTarget(do1, menuGrid.Projection);
-                Storyboard.SetTargetProperty(do1, new PropertyPath("(PlaneProjection.LocalOffsetY)"));
-                story.Children.Add(do1);
+                Storyboard.SetTarget(menuAnimation, menuGrid.Projection);
+                Storyboard.SetTargetProperty(menuAnimation, new PropertyPath("(PlaneProjection.LocalOffsetY)"));
+                story.Children.Add(menuAnimation);
                 if (LayoutRoot.Resources.Contains("2345"))
                 {
                     LayoutRoot.Resources.Remove("2345");
@@ -219,11 +219,11 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
         private void menuGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
            
-            if (!flag)
+            if (!menuOpened)
             {
 
                 OpenMenuStory();
-                flag = true;
+                menuOpened = true;
             }
             else
             {
@@ -233,7 +233,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
                 story.Children.Clear();
                 story = null;
                
-                flag = false;
+                menuOpened = false;
             }
 
         }
@@ -245,11 +245,11 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
 
         private void button1_Click_1(object sender, RoutedEventArgs e)
         {
-            if (!flag)
+            if (!menuOpened)
             {
 
                 OpenMenuStory();
-                flag = true;
+                menuOpened = true;
             }
             else
             {
@@ -258,7 +258,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
                 story.Children.Clear();
                 story = null;
              
-                flag = false;
+                menuOpened = false;
             }
 
         }
@@ -276,7 +276,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.AdPanl
                 story.Children.Clear();
                 story = null;
                
-                flag = false;
+                menuOpened = false;
 
             }
         }
