@@ -1199,7 +1199,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			descritionBlock.FontSize = 18;
 			titleBlock.Text = adContentGrid.AdEtity.ti;
 			/* Is is look for a chinese ? */
-			if (AdUtil.IsChina(adContentGrid.AdEtity.x) >= 20) {
+			if (AdUtil.ChinaLength(adContentGrid.AdEtity.x) >= 20) {
 				int chinaOffset = (int)AdUtil.ChinaOffset(adContentGrid.AdEtity.x);
 				adContentGrid.AdText = new AdTextSlide(adContentGrid, adContentGrid.AdEtity.x.Substring(0, chinaOffset + 1), adContentGrid.AdEtity.x.Substring(chinaOffset + 1, adContentGrid.AdEtity.x.Length - chinaOffset - 1), offFlag);
 			} else {

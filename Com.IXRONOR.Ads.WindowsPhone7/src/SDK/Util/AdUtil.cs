@@ -15,7 +15,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
         public static string GetNetGsmName(string  baseUri)
         {
 
-            ManualResetEvent imageHandlerCompleteEvent = new ManualResetEvent(false);
+            ManualResetEvent resolveCompleteEvent = new ManualResetEvent(false);
             string reNetName = "-1";
             DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint(baseUri ,80), (handle) =>
             {
@@ -69,13 +69,13 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
                 else
                     reNetName = "0";
 
-                imageHandlerCompleteEvent.Set();
+                resolveCompleteEvent.Set();
 
             }, null);
 
-            imageHandlerCompleteEvent.WaitOne();
-            imageHandlerCompleteEvent.Reset();
-            imageHandlerCompleteEvent.Dispose();
+            resolveCompleteEvent.WaitOne();
+            resolveCompleteEvent.Reset();
+            resolveCompleteEvent.Dispose();
             return reNetName;
         }
         /// <summary>检测网络类型</summary>
@@ -216,12 +216,12 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
             return re;
         }
 
-        public static string SplitString(string sourceString, string endTab, int i = 0)
+        public static string SplitString(string sourceString, string endTab, int last = 0)
         {
             if (null == sourceString || null == endTab)
                 return null;
             int p = 0;
-            if(i!=0){
+            if(last!=0){
                 p = sourceString.LastIndexOf(endTab);
             }else{
                 p = sourceString.IndexOf(endTab);
@@ -274,7 +274,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Util
         }
 
         ///<summary>返回一个字符串的字符大小,一个汉字为2个单位 48个单位</summary>
-        public static double IsChina(string CString)
+        public static double ChinaLength(string CString)
         {
             double len = 0;
             for (int i = 0; i < CString.Length; i++)
