@@ -325,7 +325,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// Splice ad's request parameter.
 		/// </summary>
 		/// <returns>The spliced request parameter string.</returns>
-		private string SpliceRequestParameter(bool flag) {
+		private string SpliceRequestParameter(bool withDb) {
 			StringBuilder builder = new StringBuilder();
 			builder.Append("ai=");
 			builder.Append(adRequestEntity.M_a);
@@ -375,7 +375,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			builder.Append(adRequestEntity.M_e);
 			builder.Append("&tm=");
 			builder.Append(adRequestEntity.M_tm);
-			if (flag) {
+			if (withDb) {
 				builder.Append("&d=");
 				builder.Append(adRequestEntity.M_db);
 			}
@@ -1157,7 +1157,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			Thickness titleMagrin = new Thickness();
 			Thickness descMagrin = new Thickness();
 
-			bool offFlag = false;
+			bool hasIcon = false;
 
 			/* Set the space of title and description. */
 			if(!adContentGrid.AdEtity.co.Equals("")) {  // If the ad has icon
@@ -1169,7 +1169,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				descMagrin.Left=80;
 				descMagrin.Right = 30;
 				titleMagrin.Right = 30;
-				offFlag = true;
+				hasIcon = true;
 
 			} else { 
 
@@ -1201,7 +1201,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			/* Is is look for a chinese ? */
 			if (AdUtil.ChinaLength(adContentGrid.AdEtity.x) >= 20) {
 				int chinaOffset = (int)AdUtil.ChinaOffset(adContentGrid.AdEtity.x);
-				adContentGrid.AdText = new AdTextSlide(adContentGrid, adContentGrid.AdEtity.x.Substring(0, chinaOffset + 1), adContentGrid.AdEtity.x.Substring(chinaOffset + 1, adContentGrid.AdEtity.x.Length - chinaOffset - 1), offFlag);
+				adContentGrid.AdText = new AdTextSlide(adContentGrid, adContentGrid.AdEtity.x.Substring(0, chinaOffset + 1), adContentGrid.AdEtity.x.Substring(chinaOffset + 1, adContentGrid.AdEtity.x.Length - chinaOffset - 1), hasIcon);
 			} else {
 				descritionBlock.Text = adContentGrid.AdEtity.x;
 				this.adContentGrid.Children.Add(descritionBlock);
