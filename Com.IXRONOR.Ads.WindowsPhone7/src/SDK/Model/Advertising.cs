@@ -818,8 +818,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				savedState.response = (HttpWebResponse)request.EndGetResponse(asyncResult);
 
 				/* Get response stream */
-				Stream receiveStream = savedState.response.GetResponseStream();
-				savedState.streamResponse = receiveStream;
+				savedState.streamResponse = savedState.response.GetResponseStream();
 			} catch (WebException) {
 				imageHandlerCompleteEvent.Set();
 				return;
@@ -1381,9 +1380,9 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// </summary>
 		public AdContentGrid SwapBuffer() {
 			AdContentGrid acg = null ;
-			acg = (AdContentGrid)adContentGrid;
+			acg = adContentGrid;
 			adContentGrid = currentAdContentGrid;
-			currentAdContentGrid = (AdContentGrid)acg;
+			currentAdContentGrid = acg;
 			return currentAdContentGrid;
 		}
 
@@ -1524,8 +1523,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				savedState.response = (HttpWebResponse)request.EndGetResponse(asyncResult);
 
 				/* Get response stream */
-				Stream receiveStream = savedState.response.GetResponseStream();
-				savedState.streamResponse = receiveStream;
+				savedState.streamResponse = savedState.response.GetResponseStream();
 
 				savedState.streamResponse.Close();
 				savedState = null;
