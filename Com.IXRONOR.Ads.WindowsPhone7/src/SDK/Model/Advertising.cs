@@ -177,7 +177,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			adRequestEntity.M_o = "6";
 			adRequestEntity.M_dc = "";
 			adRequestEntity.M_s = "80|480";
-			adRequestEntity.M_db = "a3ms";
+			adRequestEntity.M_db = AdConstants.db;
 			adRequestEntity.M_bc = "000000";
 			adRequestEntity.M_tc = "ffffff";
 			adRequestEntity.M_to = "";
@@ -386,7 +386,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			builder.Append("&sn=");
 			builder.Append(adRequestEntity.M_u);
 			builder.Append("&v=");
-			builder.Append(HttpUtility.UrlEncode("IXRONOR_SDK_WindowsPhone7_1.3"));
+			builder.Append(HttpUtility.UrlEncode(AdConstants.version));
 
 			return builder.ToString();
 		}
