@@ -177,7 +177,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			adRequestEntity.M_o = "6";
 			adRequestEntity.M_dc = "";
 			adRequestEntity.M_s = "80|480";
-			adRequestEntity.M_db = "a3ms";
+			adRequestEntity.M_db = AdConstants.db;
 			adRequestEntity.M_bc = "000000";
 			adRequestEntity.M_tc = "ffffff";
 			adRequestEntity.M_to = "";
@@ -325,7 +325,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// Splice ad's request parameter.
 		/// </summary>
 		/// <returns>The spliced request parameter string.</returns>
-		private string SpliceRequestParameter(bool flag) {
+		private string SpliceRequestParameter(bool withDb) {
 			StringBuilder builder = new StringBuilder();
 			builder.Append("ai=");
 			builder.Append(adRequestEntity.M_a);
@@ -375,7 +375,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			builder.Append(adRequestEntity.M_e);
 			builder.Append("&tm=");
 			builder.Append(adRequestEntity.M_tm);
-			if (flag) {
+			if (withDb) {
 				builder.Append("&d=");
 				builder.Append(adRequestEntity.M_db);
 			}
@@ -386,7 +386,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			builder.Append("&sn=");
 			builder.Append(adRequestEntity.M_u);
 			builder.Append("&v=");
-			builder.Append(HttpUtility.UrlEncode("IXRONOR_SDK_WindowsPhone7_1.3"));
+			builder.Append(HttpUtility.UrlEncode(AdConstants.version));
 
 			return builder.ToString();
 		}
@@ -818,8 +818,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				savedState.response = (HttpWebResponse)request.EndGetResponse(asyncResult);
 
 				/* Get response stream */
-				Stream receiveStream = savedState.response.GetResponseStream();
-				savedState.streamResponse = receiveStream;
+				savedState.streamResponse = savedState.response.GetResponseStream();
 			} catch (WebException) {
 				imageHandlerCompleteEvent.Set();
 				return;
@@ -1157,7 +1156,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			Thickness titleMagrin = new Thickness();
 			Thickness descMagrin = new Thickness();
 
-			bool offFlag = false;
+			bool hasIcon = false;
 
 			/* Set the space of title and description. */
 			if(!adContentGrid.AdEtity.co.Equals("")) {  // If the ad has icon
@@ -1169,7 +1168,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				descMagrin.Left=80;
 				descMagrin.Right = 30;
 				titleMagrin.Right = 30;
-				offFlag = true;
+				hasIcon = true;
 
 			} else { 
 
@@ -1199,9 +1198,9 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 			descritionBlock.FontSize = 18;
 			titleBlock.Text = adContentGrid.AdEtity.ti;
 			/* Is is look for a chinese ? */
-			if (AdUtil.IsChina(adContentGrid.AdEtity.x) >= 20) {
+			if (AdUtil.ChinaLength(adContentGrid.AdEtity.x) >= 20) {
 				int chinaOffset = (int)AdUtil.ChinaOffset(adContentGrid.AdEtity.x);
-				adContentGrid.AdText = new AdTextSlide(adContentGrid, adContentGrid.AdEtity.x.Substring(0, chinaOffset + 1), adContentGrid.AdEtity.x.Substring(chinaOffset + 1, adContentGrid.AdEtity.x.Length - chinaOffset - 1), offFlag);
+				adContentGrid.AdText = new AdTextSlide(adContentGrid, adContentGrid.AdEtity.x.Substring(0, chinaOffset + 1), adContentGrid.AdEtity.x.Substring(chinaOffset + 1, adContentGrid.AdEtity.x.Length - chinaOffset - 1), hasIcon);
 			} else {
 				descritionBlock.Text = adContentGrid.AdEtity.x;
 				this.adContentGrid.Children.Add(descritionBlock);
@@ -1381,9 +1380,9 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 		/// </summary>
 		public AdContentGrid SwapBuffer() {
 			AdContentGrid acg = null ;
-			acg = (AdContentGrid)adContentGrid;
+			acg = adContentGrid;
 			adContentGrid = currentAdContentGrid;
-			currentAdContentGrid = (AdContentGrid)acg;
+			currentAdContentGrid = acg;
 			return currentAdContentGrid;
 		}
 
@@ -1524,8 +1523,7 @@ namespace Com.IXRONOR.Ads.WindowsPhone7.SDK.Model
 				savedState.response = (HttpWebResponse)request.EndGetResponse(asyncResult);
 
 				/* Get response stream */
-				Stream receiveStream = savedState.response.GetResponseStream();
-				savedState.streamResponse = receiveStream;
+				savedState.streamResponse = savedState.response.GetResponseStream();
 
 				savedState.streamResponse.Close();
 				savedState = null;
