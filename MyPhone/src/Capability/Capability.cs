@@ -207,13 +207,13 @@ namespace MyPhone.Capability
                 ThreadPool.QueueUserWorkItem(ctx =>
                 {
                         ContentManager contents = (Application.Current as App).Content;
-                        for (int i = 0; i < 15360 && !_cancelling; i++)
+                        for (int i = 0; i < Sprite2DCount && !_cancelling; i++)
                         {
                             Texture2D texture = contents.Load<Texture2D>("Image/WhiteRectangle");
                             _sprite2Ds.Add(texture);
                         }
 
-                        for (int i = 0; i < 861 && !_cancelling; i++)
+                        for (int i = 0; i < Sprite3DCount && !_cancelling; i++)
                         {
                             PolygonHelper ph = new PolygonHelper(Cube.Corners, Cube.Faces, new Color(Global.Random.Next(256), Global.Random.Next(256), Global.Random.Next(256)));
                             _sprite3Ds.Add(ph);
