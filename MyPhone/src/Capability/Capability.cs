@@ -65,7 +65,7 @@ namespace MyPhone.Capability
             {
                 _stopwatch.Start();
 
-                _synchronizationContext.Post((param0) =>
+                _synchronizationContext.Post((state) =>
                 {
                     OnTestStarting();
                 }, null);
@@ -80,7 +80,7 @@ namespace MyPhone.Capability
                     Score = (int)(totalRuns / elapsedTime);
                     Cancel();
 
-                    _synchronizationContext.Post((param0) =>
+                    _synchronizationContext.Post((state) =>
                     {
                         OnTestCompleted();
                     }, null);
@@ -113,10 +113,10 @@ namespace MyPhone.Capability
                 Thread.Sleep(10);
             }
 
-            long num1 = 0;
+            long result = 0;
             for (int count = 0; count < int.MaxValue && Testing; count++)
             {
-                num1 = num1 + num1 + 100 - 20 + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count;
+                result = result + result + 100 - 20 + result * count - result * count + result * count - result * count + result * count - result * count + result * count - result * count + result * count - result * count + result * count - result * count;
                 _runningCounts[threadIndex]++;
             }
             Interlocked.Decrement(ref _runningThreadCount);
@@ -226,7 +226,7 @@ namespace MyPhone.Capability
                         return;
                     }
                     _cancelled = true;
-                    _synchronizationContext.Post(param0 => OnInitDataCompleted(), null);
+                    _synchronizationContext.Post(state => OnInitDataCompleted(), null);
                 });
         }
 
