@@ -36,7 +36,7 @@ namespace MyPhone.ViewModel
 
             Infos[1].Content = "GPS " + AppResources.Launching;
 
-            ParameterizedThreadStart Current = new ParameterizedThreadStart(x =>
+            ParameterizedThreadStart tryStart = new ParameterizedThreadStart(x =>
             {
                 if (!_watcher.TryStart(true, TimeSpan.FromSeconds(30)))
                 {
@@ -47,7 +47,7 @@ namespace MyPhone.ViewModel
                 }
                 return;
             });
-            new Thread(Current).Start();
+            new Thread(tryStart).Start();
 
         }
         private void StopLocationService()
@@ -105,25 +105,25 @@ namespace MyPhone.ViewModel
             _appBar.IsVisible = true;
             _appBar.IsMenuEnabled = true;
 
-            ApplicationBarIconButton appBar_button1 = new ApplicationBarIconButton();
-            appBar_button1.IconUri = new Uri("/Assets/appbar.smile.1.rest.png", UriKind.Relative);
-            appBar_button1.Click += new EventHandler((a, b) => StartLocationService(GeoPositionAccuracy.Default));
-            appBar_button1.Text = AppResources.LowAccuracy;
+            ApplicationBarIconButton lowAccuracyButton = new ApplicationBarIconButton();
+            lowAccuracyButton.IconUri = new Uri("/Assets/appbar.smile.1.rest.png", UriKind.Relative);
+            lowAccuracyButton.Click += new EventHandler((a, b) => StartLocationService(GeoPositionAccuracy.Default));
+            lowAccuracyButton.Text = AppResources.LowAccuracy;
 
-            ApplicationBarIconButton appBar_button2 = new ApplicationBarIconButton();
-            appBar_button2.IconUri = new Uri("/Assets/appbar.smile.10.rest.png", UriKind.Relative);
-            appBar_button2.Click += new EventHandler((a, b) => StartLocationService(GeoPositionAccuracy.High));
-            appBar_button2.Text = AppResources.HighAccuracy;
+            ApplicationBarIconButton highAccuracyButton = new ApplicationBarIconButton();
+            highAccuracyButton.IconUri = new Uri("/Assets/appbar.smile.10.rest.png", UriKind.Relative);
+            highAccuracyButton.Click += new EventHandler((a, b) => StartLocationService(GeoPositionAccuracy.High));
+            highAccuracyButton.Text = AppResources.HighAccuracy;
 
 
-            ApplicationBarIconButton appBar_button0 = new ApplicationBarIconButton();
-            appBar_button0.IconUri = new Uri("/Assets/appbar.close.rest.png", UriKind.Relative);
-            appBar_button0.Click += new EventHandler((a, b) => StopLocationService());
-            appBar_button0.Text = AppResources.Close;
+            ApplicationBarIconButton closeButton = new ApplicationBarIconButton();
+            closeButton.IconUri = new Uri("/Assets/appbar.close.rest.png", UriKind.Relative);
+            closeButton.Click += new EventHandler((a, b) => StopLocationService());
+            closeButton.Text = AppResources.Close;
 
-            _appBar.Buttons.Add(appBar_button1);
-            _appBar.Buttons.Add(appBar_button2);
-            _appBar.Buttons.Add(appBar_button0);
+            _appBar.Buttons.Add(lowAccuracyButton);
+            _appBar.Buttons.Add(highAccuracyButton);
+            _appBar.Buttons.Add(closeButton);
 
             return _appBar;
         }

@@ -27,7 +27,7 @@ namespace MyPhone.ViewModel
             itemList.Add(new Model.Info() { Name = AppResources.NetworkAvailable, Content = Helper.ConvertStatus3(DeviceNetworkInformation.IsNetworkAvailable) });
             itemList.Add(new Model.Info() { Name = AppResources.NetworkInterfaceType, Content = "..." });
 
-            ParameterizedThreadStart Current2 = new ParameterizedThreadStart(x =>
+            ParameterizedThreadStart readInterfaceType = new ParameterizedThreadStart(x =>
             {
                 string networkInterfaceType = NetworkInterface.NetworkInterfaceType.ToString();
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
@@ -37,9 +37,9 @@ namespace MyPhone.ViewModel
 
                 return;
             });
-            new Thread(Current2).Start();
+            new Thread(readInterfaceType).Start();
 
-            ParameterizedThreadStart Current = new ParameterizedThreadStart(x =>
+            ParameterizedThreadStart requestIp = new ParameterizedThreadStart(x =>
             {
                 HttpWebRequest request = WebRequest.Create(
                          new Uri("http://myip.example/myip.php", UriKind.Absolute)) as HttpWebRequest;
@@ -47,7 +47,7 @@ namespace MyPhone.ViewModel
                 request.BeginGetResponse(new AsyncCallback(ResponseCallback), request);
                 return;
             });
-            new Thread(Current).Start();
+            new Thread(requestIp).Start();
 
             return itemList;
         }
