@@ -16,7 +16,7 @@ namespace MyPhone.Common
                 return MyPhone.Resources.AppResources.NotSupport;
             }
         }
-        public static string ConvertStatus2(bool status)
+        public static string ConvertOnOffStatus(bool status)
         {
             if (status)
             {
@@ -27,7 +27,7 @@ namespace MyPhone.Common
                 return MyPhone.Resources.AppResources.Off;
             }
         }
-        public static string ConvertStatus3(bool status)
+        public static string ConvertAvailableStatus(bool status)
         {
             if (status)
             {

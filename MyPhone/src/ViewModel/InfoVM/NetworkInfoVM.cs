@@ -21,10 +21,10 @@ namespace MyPhone.ViewModel
             var itemList = new ObservableCollection<Model.Info>();
             itemList.Add(new Model.Info() { Name = AppResources.IPAddress, Content = "..." });
             itemList.Add(new Model.Info() { Name = AppResources.CellularMobileOperator, Content = DeviceNetworkInformation.CellularMobileOperator });
-            itemList.Add(new Model.Info() { Name = AppResources.CellularData, Content = Helper.ConvertStatus2(DeviceNetworkInformation.IsCellularDataEnabled) });
-            itemList.Add(new Model.Info() { Name = AppResources.CellularDataRoaming, Content = Helper.ConvertStatus2(DeviceNetworkInformation.IsCellularDataRoamingEnabled) });
-            itemList.Add(new Model.Info() { Name = AppResources.WIFI, Content = Helper.ConvertStatus2(DeviceNetworkInformation.IsWiFiEnabled) });
-            itemList.Add(new Model.Info() { Name = AppResources.NetworkAvailable, Content = Helper.ConvertStatus3(DeviceNetworkInformation.IsNetworkAvailable) });
+            itemList.Add(new Model.Info() { Name = AppResources.CellularData, Content = Helper.ConvertOnOffStatus(DeviceNetworkInformation.IsCellularDataEnabled) });
+            itemList.Add(new Model.Info() { Name = AppResources.CellularDataRoaming, Content = Helper.ConvertOnOffStatus(DeviceNetworkInformation.IsCellularDataRoamingEnabled) });
+            itemList.Add(new Model.Info() { Name = AppResources.WIFI, Content = Helper.ConvertOnOffStatus(DeviceNetworkInformation.IsWiFiEnabled) });
+            itemList.Add(new Model.Info() { Name = AppResources.NetworkAvailable, Content = Helper.ConvertAvailableStatus(DeviceNetworkInformation.IsNetworkAvailable) });
             itemList.Add(new Model.Info() { Name = AppResources.NetworkInterfaceType, Content = "..." });
 
             ParameterizedThreadStart readInterfaceType = new ParameterizedThreadStart(x =>
