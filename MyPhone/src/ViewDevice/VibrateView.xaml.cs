@@ -11,7 +11,7 @@ namespace MyPhone.ViewDevice
 {
     public partial class VibrateView : PhoneApplicationPage
     {
-        private int[] ary = new int[] { 800, 800, 300, 300, 300 };
+        private int[] _durations = new int[] { 800, 800, 300, 300, 300 };
 
         public VibrateView()
         {
@@ -29,7 +29,7 @@ namespace MyPhone.ViewDevice
         }
 
         private DispatcherTimer _timer = null;
-        private int i = 0;
+        private int _index = 0;
 
         private void btnVibration_Checked(object sender, RoutedEventArgs e)
         {
@@ -43,14 +43,14 @@ namespace MyPhone.ViewDevice
                     _timer.Interval = new TimeSpan(0, 0, 0, 0, 1);
                     _timer.Tick += (x, y) =>
                         {
-                            VibrateController.Default.Start(TimeSpan.FromMilliseconds(ary[i]));
-                            _timer.Interval = new TimeSpan(0, 0, 0, 0, ary[i] + 200);
+                            VibrateController.Default.Start(TimeSpan.FromMilliseconds(_durations[_index]));
+                            _timer.Interval = new TimeSpan(0, 0, 0, 0, _durations[_index] + 200);
 
-                            i++;
-                            if (i > 4)
+                            _index++;
+                            if (_index > 4)
                             {
                                 _timer.Interval = new TimeSpan(0, 0, 0, 0, 1200);
-                                i = 0;
+                                _index = 0;
                             }
                         };
                 }
