@@ -34,8 +34,8 @@ namespace MyPhone.ViewTest
 
             if (NavigationContext.QueryString.ContainsKey("step"))
             {
-                int minus = int.Parse(NavigationContext.QueryString["step"]);
-                for (int i = 0; i < minus + 1; i++)
+                int step = int.Parse(NavigationContext.QueryString["step"]);
+                for (int i = 0; i < step + 1; i++)
                 {
                     NavigationService.RemoveBackEntry(); 
                 }
@@ -154,7 +154,7 @@ namespace MyPhone.ViewTest
             adControl.InitAd(new Thickness(0, 0, 0, 0), adID, "0");
             adControl.AdReveiceEvent += new AdReveiceHandler(adControl_AdReveiceEvent);
             adControl.AdFailedEvent += new AdFailedHandler(adControl_AdFailedEvent);
-            adControl.LeaveApplicationEvent += new LeaveApplicationHandler(LeaveApplicationHandler);
+            adControl.LeaveApplicationEvent += new LeaveApplicationHandler(adControl_LeaveApplicationEvent);
             adControl.PresentScreenEvent += new PresentScreenHandler(adControl_PresentScreenEvent);
             adControl.DismissScreenEvent += new DismissScreenHandler(adControl_DismissScreenEvent);
 
@@ -188,7 +188,7 @@ namespace MyPhone.ViewTest
 
                 adControl.AdReveiceEvent -= new AdReveiceHandler(adControl_AdReveiceEvent);
                 adControl.AdFailedEvent -= new AdFailedHandler(adControl_AdFailedEvent);
-                adControl.LeaveApplicationEvent -= new LeaveApplicationHandler(LeaveApplicationHandler);
+                adControl.LeaveApplicationEvent -= new LeaveApplicationHandler(adControl_LeaveApplicationEvent);
                 adControl.PresentScreenEvent -= new PresentScreenHandler(adControl_PresentScreenEvent);
                 adControl.DismissScreenEvent -= new DismissScreenHandler(adControl_DismissScreenEvent);
 
@@ -198,7 +198,7 @@ namespace MyPhone.ViewTest
             });
         }
 
-        public void LeaveApplicationHandler(AdControl adControl)
+        public void adControl_LeaveApplicationEvent(AdControl adControl)
         {
         }
 
