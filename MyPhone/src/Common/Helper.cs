@@ -59,7 +59,7 @@ namespace MyPhone.Common
             int numVisuals = VisualTreeHelper.GetChildrenCount(parent);
             for (int i = 0; i < numVisuals; i++)
             {
-                DependencyObject v = (DependencyObject)VisualTreeHelper.GetChild(parent, i);
+                DependencyObject v = VisualTreeHelper.GetChild(parent, i);
                 child = v as T;
                 if (child == null || child.Name != name)
                 {

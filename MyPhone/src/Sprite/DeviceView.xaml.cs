@@ -20,7 +20,7 @@ namespace MyPhone.Sprite
             if ((sender as FrameworkElement).Tag != null)
             {
                 var targetUri = (sender as FrameworkElement).Tag.ToString();
-                (MainPage.Current as PhoneApplicationPage).NavigationService.Navigate(new Uri(targetUri, UriKind.Relative));
+                MainPage.Current.NavigationService.Navigate(new Uri(targetUri, UriKind.Relative));
             }
         }
 

@@ -31,22 +31,22 @@ namespace MyPhone.Sprite
 
         private void btnDevice_Click_1(object sender, RoutedEventArgs e)
         {
-            (MainPage.Current as MainPage).NavigatePivot(1);
+            MainPage.Current.NavigatePivot(1);
         }
 
         private void btnNetwork_Click_1(object sender, RoutedEventArgs e)
         {
-            (MainPage.Current as MainPage).NavigatePivot(3);
+            MainPage.Current.NavigatePivot(3);
         }
 
         private void btnSystem_Click_1(object sender, RoutedEventArgs e)
         {
-            (MainPage.Current as MainPage).NavigatePivot(2);
+            MainPage.Current.NavigatePivot(2);
         }
 
         private void btnTest_Click_1(object sender, RoutedEventArgs e)
         {
-            (MainPage.Current as PhoneApplicationPage).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml", UriKind.Relative));
+            MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml", UriKind.Relative));
         }
 
         public void SetAdHeight(double height)

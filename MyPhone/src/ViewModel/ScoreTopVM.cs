@@ -37,7 +37,7 @@ namespace MyPhone.ViewModel
 
         public static void Update(string json)
         {
-            if (string.IsNullOrWhiteSpace(json) || json.ToString().ToLower() == "null" || json.ToString().ToLower() == "0")
+            if (string.IsNullOrWhiteSpace(json) || json.ToLower() == "null" || json.ToLower() == "0")
             {
                 return;
             }

@@ -27,7 +27,7 @@ namespace MyPhone.ViewTest
             if (!e.IsNavigationInitiator)
             {
                 //Back Navigation : Kill this page and go back where you were.
-                ((Page)MainPage.Current).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=3", UriKind.Relative));
+                MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=3", UriKind.Relative));
             }
         }
 
@@ -47,12 +47,12 @@ namespace MyPhone.ViewTest
         {
             ScoreVM.Score.CpuInt = _cpu.Score;
             Cancel();
-            ((Page)MainPage.Current).NavigationService.Navigate(new Uri("/ViewTest/CpuFloatTest.xaml", UriKind.Relative));
+            MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/CpuFloatTest.xaml", UriKind.Relative));
         }
 
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
-            ((Page)MainPage.Current).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=3", UriKind.Relative));
+            MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=3", UriKind.Relative));
             e.Cancel = true;
         }
 

@@ -64,7 +64,7 @@ namespace MyPhone.ViewTest
             if (!e.IsNavigationInitiator)
             {
                 //Back Navigation : Kill this page and go back where you were.
-                ((Page)MainPage.Current).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=1", UriKind.Relative));
+                MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=1", UriKind.Relative));
             }
             SharedGraphicsDeviceManager.Current.GraphicsDevice.SetSharingMode(true);
             _spriteBatch = new SpriteBatch(SharedGraphicsDeviceManager.Current.GraphicsDevice);
@@ -93,7 +93,7 @@ namespace MyPhone.ViewTest
                 {
                     ScoreVM.Score.Gpu2D = (int)(_frameCount * 10000f / milliseconds);         
                     Cancel();
-                    ((Page)MainPage.Current).NavigationService.Navigate(new Uri("/ViewTest/Gpu3DTest.xaml", UriKind.Relative));
+                    MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/Gpu3DTest.xaml", UriKind.Relative));
                     return;
                 }
             }
@@ -116,7 +116,7 @@ namespace MyPhone.ViewTest
 
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
-            ((Page)MainPage.Current).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=1", UriKind.Relative));
+            MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=1", UriKind.Relative));
             e.Cancel = true;
         }
 

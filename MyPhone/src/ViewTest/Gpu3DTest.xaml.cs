@@ -74,7 +74,7 @@ namespace MyPhone.ViewTest
             GC.Collect();
             if (!e.IsNavigationInitiator)
             {
-                (MainPage.Current as Page).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=2", UriKind.Relative));
+                MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=2", UriKind.Relative));
             }
 
             Microsoft.Xna.Framework.SharedGraphicsDeviceManager.Current.GraphicsDevice.SetSharingMode(true);
@@ -112,7 +112,7 @@ namespace MyPhone.ViewTest
                     ScoreVM.Score.Gpu3D = (int)(_frameCount * 10000f / elapsed);
                     Cancel();
 
-                    (MainPage.Current as Page).NavigationService.Navigate(new Uri("/ViewTest/CpuIntTest.xaml", UriKind.Relative));
+                    MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/CpuIntTest.xaml", UriKind.Relative));
 
                     return;
                 }
@@ -123,7 +123,7 @@ namespace MyPhone.ViewTest
 
             for (int i = 0; i < _renderCount; i++)
             {
-                var view = Matrix.CreateLookAt(new Vector3(0f, 0f, 50f), new Vector3(-10f + 1f * (i % 21), -20f + 1f * (int)(i / 21) , 0f), Vector3.Up);
+                var view = Matrix.CreateLookAt(new Vector3(0f, 0f, 50f), new Vector3(-10f + 1f * (i % 21), -20f + 1f * (i / 21) , 0f), Vector3.Up);
                 var proj = Matrix.CreatePerspectiveFieldOfView(0.85f, 0.6f, 0.01f, 1000f);
 
                 Vector3 axis = new Vector3(-0.5f, 1f, -0.5f);
@@ -141,7 +141,7 @@ namespace MyPhone.ViewTest
 
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
-            (MainPage.Current as Page).NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=2", UriKind.Relative));
+            MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/TestTop.xaml?step=2", UriKind.Relative));
             e.Cancel = true;
         }
 

@@ -111,7 +111,7 @@ namespace MyPhone.ViewTest
 
         private void btnTest_Click_1(object sender, RoutedEventArgs e)
         {
-            (MainPage.Current as Page).NavigationService.Navigate(new Uri("/ViewTest/Gpu2DTest.xaml", UriKind.Relative));
+            MainPage.Current.NavigationService.Navigate(new Uri("/ViewTest/Gpu2DTest.xaml", UriKind.Relative));
         }
 
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
