@@ -64,12 +64,11 @@ namespace MyPhone.ViewModel
         private string GetWorkingTime()
         {
             TimeSpan ts = TimeSpan.FromMilliseconds(Environment.TickCount);
-            string timeString = string.Format("{0} {1} {2} {3} {4} {5} {6} {7}",
+            return string.Format("{0} {1} {2} {3} {4} {5} {6} {7}",
                 ts.Days, Resources.AppResources.Days,
                 ts.Hours, Resources.AppResources.Hours,
                 ts.Minutes, Resources.AppResources.Minutes,
                 ts.Seconds, Resources.AppResources.Seconds);
-            return timeString;
         }
 
         private string GetCurrentTime()
