@@ -65,7 +65,7 @@ namespace MyPhone.Capability
             {
                 _stopwatch.Start();
 
-                _synchronizationContext.Post((param0) =>
+                _synchronizationContext.Post((state) =>
                 {
                     OnTestStarting();
                 }, null);
@@ -80,7 +80,7 @@ namespace MyPhone.Capability
                     Score = (int)(totalRuns / elapsedTime);
                     Cancel();
 
-                    _synchronizationContext.Post((param0) =>
+                    _synchronizationContext.Post((state) =>
                     {
                         OnTestCompleted();
                     }, null);
@@ -113,10 +113,10 @@ namespace MyPhone.Capability
                 Thread.Sleep(10);
             }
 
-            long num1 = 0;
+            long result = 0;
             for (int count = 0; count < int.MaxValue && Testing; count++)
             {
-                num1 = num1 + num1 + 100 - 20 + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count + num1 * count - num1 * count;
+                result = result + result + 100 - 20 + result * count - result * count + result * count - result * count + result * count - result * count + result * count - result * count + result * count - result * count + result * count - result * count;
                 _runningCounts[threadIndex]++;
             }
             Interlocked.Decrement(ref _runningThreadCount);
@@ -207,13 +207,13 @@ namespace MyPhone.Capability
                 ThreadPool.QueueUserWorkItem(ctx =>
                 {
                         ContentManager contents = (Application.Current as App).Content;
-                        for (int i = 0; i < 15360 && !_cancelling; i++)
+                        for (int i = 0; i < Sprite2DCount && !_cancelling; i++)
                         {
                             Texture2D texture = contents.Load<Texture2D>("Image/WhiteRectangle");
                             _sprite2Ds.Add(texture);
                         }
 
-                        for (int i = 0; i < 861 && !_cancelling; i++)
+                        for (int i = 0; i < Sprite3DCount && !_cancelling; i++)
                         {
                             PolygonHelper ph = new PolygonHelper(Cube.Corners, Cube.Faces, new Color(Global.Random.Next(256), Global.Random.Next(256), Global.Random.Next(256)));
                             _sprite3Ds.Add(ph);
@@ -226,7 +226,7 @@ namespace MyPhone.Capability
                         return;
                     }
                     _cancelled = true;
-                    _synchronizationContext.Post(param0 => OnInitDataCompleted(), null);
+                    _synchronizationContext.Post(state => OnInitDataCompleted(), null);
                 });
         }
 

@@ -16,7 +16,7 @@ namespace MyPhone.Common
                 return MyPhone.Resources.AppResources.NotSupport;
             }
         }
-        public static string ConvertStatus2(bool status)
+        public static string ConvertOnOffStatus(bool status)
         {
             if (status)
             {
@@ -27,7 +27,7 @@ namespace MyPhone.Common
                 return MyPhone.Resources.AppResources.Off;
             }
         }
-        public static string ConvertStatus3(bool status)
+        public static string ConvertAvailableStatus(bool status)
         {
             if (status)
             {
@@ -59,7 +59,7 @@ namespace MyPhone.Common
             int numVisuals = VisualTreeHelper.GetChildrenCount(parent);
             for (int i = 0; i < numVisuals; i++)
             {
-                DependencyObject v = (DependencyObject)VisualTreeHelper.GetChild(parent, i);
+                DependencyObject v = VisualTreeHelper.GetChild(parent, i);
                 child = v as T;
                 if (child == null || child.Name != name)
                 {
